@@ -1,0 +1,15 @@
+using Quarovan.WPFLib.Common;
+using Quarovan.WPFLib.Win32API;
+
+namespace Quarovan.WPFLibCore
+{
+    #region CAudioEncodeCollection
+    public class CAudioEncodeCollection : CD2DResource
+    {
+        /// <summary>
+        /// Static unmanaged char pointer, shared by all instances and not tracked by the GC.
+        /// </summary>
+        private unsafe static char* s_pMyClass;
+    }
+    #endregion
+}

@@ -1,0 +1,94 @@
+using System;
+using System.Runtime.InteropServices;
+using Quarovan.MFCommon;
+
+namespace Quarovan.WPFLibCore
+{
+    /// <summary>
+    /// Static facade over the native engine exports; every member forwards to DLL and keeps no
+    /// state of its own.
+    /// </summary>
+    public static class CD3D10Wrapper
+    {
+        private static unsafe char* s_pMyClass;
+
+        public static void ReleaseDirectDevice()
+        {
+            DLL.CXRelease();
+        }
+
+        public static CDXDInfo D3DInfo()
+        {
+            CDXDInfo cDXDInfo = new CDXDInfo();
+            unsafe
+            {
+                // Called for its side effect before the flags are read; the returned pointer is
+                // not used.
+                DLL.CXInfoString();
+                cDXDInfo.IsInitD3D10 = DLL.CXIsInitD3D10();
+                cDXDInfo.IsRunningWarp = DLL.CXIsRunningWarp();
+                cDXDInfo.IsInitD2D = DLL.CXIsInitD2D();
+                cDXDInfo.IsInitDWrite = DLL.CXIsInitDWrite();
+                cDXDInfo.IsInitMF = DLL.CXIsInitMF();
+                // Copies the native null-terminated string into a managed string, so the result
+                // outlives the native buffer.
+                cDXDInfo.D3D10Device = new string(DLL.CXGetDeviceName());
+                return cDXDInfo;
+            }
+        }
+
+        /// <summary>
+        /// The U1 marshalling matches a one-byte native bool; without it a four-byte BOOL would be
+        /// assumed.
+        /// </summary>
+        public static void SetQualityMode([MarshalAs(UnmanagedType.U1)] bool value)
+        {
+            DLL.CXDQualityMode(value);
+        }
+
+        public static void SetForceWarp([MarshalAs(UnmanagedType.U1)] bool value)
+        {
+            DLL.CXDForceWarp(value);
+        }
+
+        public static void SetUse8bitTexture([MarshalAs(UnmanagedType.U1)] bool value)
+        {
+            DLL.CXUse8BitMode(value);
+        }
+
+        public static void SetFastMode([MarshalAs(UnmanagedType.U1)] bool value)
+        {
+            DLL.CXUseFastMode(value);
+        }
+
+        /// <summary>
+        /// Each counter getter differs only in the COUNTERTYPE passed to the same native call.
+        /// </summary>
+        public static int GetCounterFlush()
+        {
+            return DLL.CXGetCounter(CDirectXHandler.COUNTERTYPE.COUNTERTYPE_FLUSH);
+        }
+
+        public static int GetCounterShader()
+        {
+            return DLL.CXGetCounter(CDirectXHandler.COUNTERTYPE.COUNTERTYPE_SHADER);
+        }
+
+        public static int GetCounterWait()
+        {
+            return DLL.CXGetCounter(CDirectXHandler.COUNTERTYPE.COUNTERTYPE_WAIT);
+        }
+
+        /// <summary>
+        /// Left empty; callers get no D3D9 initialisation from it.
+        /// </summary>
+        public static void InitD3D9(IntPtr hwnd) {
+        }
+
+        public static unsafe string GetStartLog()
+        {
+            return new string(DLL.CXGetStartLog());
+        }
+    }
+
+}

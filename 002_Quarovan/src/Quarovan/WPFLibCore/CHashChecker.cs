@@ -1,0 +1,14 @@
+using Quarovan.WPFLib.Win32API;
+
+namespace Quarovan.WPFLibCore
+{
+    #region CHashChecker
+    public class CHashChecker
+    {
+        /// <summary>
+        /// Unmanaged char pointer held statically; the GC never tracks or frees what it points to.
+        /// </summary>
+        private unsafe static char* s_pMyClass;
+    }
+    #endregion
+}

@@ -1,0 +1,15 @@
+using Quarovan.WPFLib.Common;
+using Quarovan.WPFLib.Win32API;
+using Quarovan.WPFLibCore;
+
+namespace Quarovan.WPFLibCore
+{
+    #region CSamplingData
+    /// <summary>
+    /// Adds no members to CD2DResource.
+    /// </summary>
+    public class CSamplingData : CD2DResource
+    {
+    }
+    #endregion
+}

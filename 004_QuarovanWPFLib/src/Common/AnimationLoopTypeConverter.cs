@@ -1,0 +1,46 @@
+using System;
+using System.Windows.Data;
+using Quarovan.WPFLib.Common.PhotoMovie;
+using Quarovan.WPFLibBasic;
+
+namespace Quarovan.WPFLib.Common
+{
+    /// <summary>
+    /// Maps a stored text setting to an AnimationLoopType and back; the fallback is the enum's zero
+    /// value.
+    /// </summary>
+    public class AnimationLoopTypeConverter : IValueConverter
+    {
+        #region IValueConverter メンバ
+        private static readonly AnimationLoopType Default;
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // Anything that is not an AnimationLoopType is stored as the zero value's name.
+            if (value is AnimationLoopType)
+            {
+                return (((AnimationLoopType)value).ToString());
+            }
+            else
+            {
+                return (Default.ToString());
+            }
+        }
+
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            var val = value as string;
+            // A null or non-string value gives the zero value; an unknown name makes Enum.Parse
+            // throw.
+            if (val == null)
+            {
+                return Default;
+            }
+            else
+            {
+                return Enum.Parse(typeof(AnimationLoopType), val);
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,90 @@
+using Quarovan.WPFLib;
+using Quarovan.WPFLib.Common;
+using Quarovan.WPFLib.Common.PhotoMovie;
+using Quarovan.WPFLib.Model.PhotoMovie;
+
+namespace Quarovan.WPFLib.ViewModels.PhotoMovie
+{
+    /// <summary>
+    /// <pp number="1683" state="ok"/>
+    /// </summary>
+    public class CloudRevealTransitionViewModel : TransitionViewModelBase {
+        /// <summary>
+        /// プロジェクト独自のDOMであるphotoMovieElementを取り込む為にCloudRevealTransitionの参照
+        /// </summary>
+        CloudRevealTransition _cloudrevealtransition;
+
+        /// <summary>
+        /// コンストラクタ。
+        /// ContextHandlerを引数に取る
+        /// _cloudrevealtransitionは必要無い。
+        /// もし、クラスにフィールドがあれば、設定する
+        /// </summary>
+        /// <param name="handler"></param>
+        public CloudRevealTransitionViewModel(ContextHandlerViewModel handler)
+            : base(handler) {
+            // fields of this class
+        }
+
+        /// <summary>
+        /// テンプレートメソッド。参照に情報をコピーしPropertyを通じてマシンから受け取った値をEntitiでコピーする
+        /// </summary>
+        /// <param name="elm">コンテキストに入っている現在表示している画面のモデル</param>
+        protected override void Parse(PixelShaderEffectElement elm) {
+            // This check comes before the cast because the error message calls elm.GetType(),
+            // which would throw on null.
+            if(elm == null) {
+                throw new PhotoMovieException(BasicErrorCode.ArgumentNull, "elm", this.GetType());
+            }
+            
+            // The typed reference is set before base.Parse, so a wrong type fails before any
+            // common field is filled.
+            _cloudrevealtransition = elm as CloudRevealTransition;
+            if (_cloudrevealtransition == null) {
+                throw new PhotoMovieException(BasicErrorCode.ConvertFailed, "(CloudRevealTransition):" + elm.GetType().FullName, this.GetType());
+            }
+            // base.Parse casts again to TransitionElement, so CloudRevealTransition must derive
+            // from it as well.
+            base.Parse(elm);
+        }
+
+        /// <summary>
+        /// 個別要素の名称
+        /// </summary>
+        public override string TargetModel {
+            get {
+                // This must match the model type's name. It is a plain string, so a rename needs
+                // it changed by hand.
+                return "CloudRevealTransition";
+            }
+        }
+
+        /// <summary>
+        /// EffectViewModelBaseMakeCode()からGeneratedPane_Loadedハンドラに注入される時の
+        /// CurrentViewModelの値となります。
+        /// </summary>
+        public override string TargetControl {
+            get {
+                // This has the same value as TargetModel and is kept in step by hand.
+                return "CloudRevealTransition";
+            }
+        }
+
+        /// <summary>
+        /// RandomSeed属性に対するViewModel
+        /// コンバーターを付ける
+        /// </summary>
+        [Converter(typeof(DoubleConverter))]
+        public double RandomSeed {
+            get {
+                return _cloudrevealtransition.RandomSeed;
+            }
+            set {
+                // The seed is a double bound through DoubleConverter. The element is written
+                // first, and the event is raised on every assignment.
+                _cloudrevealtransition.RandomSeed = value;
+                RaisePropertyChanged("RandomSeed");
+            }
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using Quarovan.WPFLib;
+using Quarovan.WPFLib.Common;
+using Quarovan.WPFLib.Common.PhotoMovie;
+using Quarovan.WPFLib.Model.PhotoMovie;
+
+namespace Quarovan.WPFLib.ViewModels.PhotoMovie
+{
+    /// <summary>
+    /// <pp number="1684" state="ok"/>
+    /// </summary>
+    public class CrumbleTransitionViewModel : TransitionViewModelBase {
+        /// <summary>
+        /// プロジェクト独自のDOMであるphotoMovieElementを取り込む為にCrumbleTransitionの参照
+        /// </summary>
+        CrumbleTransition _crumbletransition;
+
+        /// <summary>
+        /// コンストラクタ。
+        /// ContextHandlerを引数に取る
+        /// _crumbletransitionは必要無い。
+        /// もし、クラスにフィールドがあれば、設定する
+        /// </summary>
+        /// <param name="handler"></param>
+        public CrumbleTransitionViewModel(ContextHandlerViewModel handler)
+            : base(handler) {
+            // fields of this class
+        }
+
+        /// <summary>
+        /// テンプレートメソッド。参照に情報をコピーしPropertyを通じてマシンから受け取った値をEntitiでコピーする
+        /// </summary>
+        /// <param name="elm">コンテキストに入っている現在表示している画面のモデル</param>
+        protected override void Parse(PixelShaderEffectElement elm) {
+            // This check comes before the cast because the error message calls elm.GetType(),
+            // which would throw on null.
+            if(elm == null) {
+                throw new PhotoMovieException(BasicErrorCode.ArgumentNull, "elm", this.GetType());
+            }
+            
+            // The typed reference is set before base.Parse, so a wrong type fails before any
+            // common field is filled.
+            _crumbletransition = elm as CrumbleTransition;
+            if (_crumbletransition == null) {
+                throw new PhotoMovieException(BasicErrorCode.ConvertFailed, "(CrumbleTransition):" + elm.GetType().FullName, this.GetType());
+            }
+            // base.Parse casts again to TransitionElement, so CrumbleTransition must derive from
+            // it as well.
+            base.Parse(elm);
+        }
+
+        /// <summary>
+        /// 個別要素の名称
+        /// </summary>
+        public override string TargetModel {
+            get {
+                // This must match the model type's name. It is a plain string, so a rename needs
+                // it changed by hand.
+                return "CrumbleTransition";
+            }
+        }
+
+        /// <summary>
+        /// EffectViewModelBaseMakeCode()からGeneratedPane_Loadedハンドラに注入される時の
+        /// CurrentViewModelの値となります。
+        /// </summary>
+        public override string TargetControl {
+            get {
+                // This has the same value as TargetModel and is kept in step by hand.
+                return "CrumbleTransition";
+            }
+        }
+
+        /// <summary>
+        /// RandomSeed属性に対するViewModel
+        /// コンバーターを付ける
+        /// </summary>
+        [Converter(typeof(DoubleConverter))]
+        public double RandomSeed {
+            get {
+                return _crumbletransition.RandomSeed;
+            }
+            set {
+                // The seed is a double bound through DoubleConverter. The element is written
+                // first, and the event is raised on every assignment.
+                _crumbletransition.RandomSeed = value;
+                RaisePropertyChanged("RandomSeed");
+            }
+        }
+    }
+}
