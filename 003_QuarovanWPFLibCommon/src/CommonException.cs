@@ -95,6 +95,15 @@ namespace Quarovan.WPFLib.Common
             ErrorID = errorid;
         }
 
+        public CommonException(int code, int ext, int errorcode, string? append, string? message, string? target)
+            : base(message) {
+            Code = code;
+            ExtCode = ext;
+            InnerErrorCode = errorcode;
+            Append = append;
+            TargetClass = target;
+        }
+
         public CommonException(int code, int ext, string? append, string? message, string? target
             , Exception? exception)
             : base(message, exception) {

@@ -47,6 +47,16 @@ namespace Quarovan.WPFLib.Common
         /// 引き延ばす
         /// </summary>
         AspectIgnore,
+
+        // 別バージョンでの名称
+        /// <summary>縦横に収める(Autoと同じ)</summary>
+        Inside = Auto,
+        /// <summary>縦横を埋める(AutoFillと同じ)</summary>
+        Outside = AutoFill,
+        /// <summary>縦横に収める(Autoと同じ)</summary>
+        Uniform = Auto,
+        /// <summary>縦横を埋める(AutoFillと同じ)</summary>
+        UniformToFill = AutoFill,
     }
 
     // ---------------------------------------------------------------------
@@ -106,6 +116,16 @@ namespace Quarovan.WPFLib.Common
         PathTip,
         /// <summary>ソリッド塗りのパス・先端部分</summary>
         PathTipSolid,
+        /// <summary>通常の線(Lineと同じ)</summary>
+        Normal = Line,
+        /// <summary>領域塗りつぶし</summary>
+        Regional,
+        /// <summary>連続した領域塗りつぶし</summary>
+        RegionalSeries,
+        /// <summary>塗りつぶしの上に線</summary>
+        FillAndStroke,
+        /// <summary>線の上に塗りつぶし</summary>
+        StrokeAndFill,
     }
 
     // -------------------------------------------------------------------
@@ -162,6 +182,107 @@ namespace Quarovan.WPFLib.Common
         // Resource
         /// <summary>ダウンロードに失敗した</summary>
         TargetResourceIsNotFound = 400,
+
+        // -------------------------------------------------------
+        // 別バージョンから呼ばれている名称
+        /// <summary>別バージョンの名称(以下連番)</summary>
+        AlreadyExists = 1000,
+        ArgIsNull,
+        ArgType,
+        Argument,
+        ArgumentError,
+        ArgumentInvalid,
+        ArgumentIsNull,
+        ArgumentNull,
+        AssertParent,
+        BindingFailed,
+        CAST_FAILED,
+        CastFail,
+        CastFailed,
+        ClassMissmatch,
+        Control_Failed,
+        ConvertFailed,
+        ConvertNotMatchType,
+        DataIgnobleError,
+        DataIsEmpty,
+        DowncastFailure,
+        FailedCast,
+        FileParseFailed,
+        ILLEGAL_OPERATION,
+        ILLEGAL_PARAMETER,
+        INTERNALERROR,
+        INVALIDTYPE,
+        INVALID_PARAMETER,
+        IllegalObjectType,
+        IllegalParameterType,
+        InitPreDefined,
+        InputParameterIsNull,
+        InternalError,
+        InvaildArgument,
+        Invalid,
+        InvalidAplParameter,
+        InvalidArgument,
+        InvalidCast,
+        InvalidGetAttribute,
+        InvalidParam,
+        InvalidType,
+        InvalidVMObject,
+        InvalidViewModel,
+        NoParent,
+        NotComponent,
+        NotExistSceneinStockObject,
+        NotInitialized,
+        NotNullParameter,
+        Null,
+        NullData,
+        NullObjectFail,
+        NullParameter,
+        NullPointerArg,
+        NullPointerException,
+        OBJECT_CREATE_FAILED,
+        OBJECT_NULL,
+        OBJECT_TYPE_MISSMATCH,
+        ObjectIsNotScene,
+        ObjectUnknown,
+        OkNeverUsed,
+        Operation_Failed,
+        PART_PARAMETER_MISSING,
+        ParamIsNull,
+        ParamNotFound,
+        Parameter,
+        ParameterIsNothing,
+        ParameterNull,
+        REFERENCE_ERROR,
+        RESOURCES_NOT_FOUND,
+        RenderTextureNullError,
+        ResourceFileNotFound,
+        ResourceLoadError,
+        ResourceNotFound,
+        SamplingThreadAccess,
+        TYPE_MISMATCH,
+        TargetElementTypeWrong,
+        Texture_Login,
+        TypeMismatch,
+        UndefinedArgument,
+        UnexpectedCast,
+        UnexpectedType,
+        UnknownElementDetected,
+        UnknownError,
+        UnknownValue,
+        ValueNull,
+        VideoSourceWrong,
+        ViewModelTypeWrong,
+        WrongArgument,
+        WrongTimeGroup,
+        XmlAttributeConvertFailed,
+        access_null,
+        convert_type_failure,
+        invalid_operation,
+        nul,
+        定義外,
+        定義存在せず,
+        緊急停止,
+        通常の引数でnullが指定された,
 
         // -------------------------------------------------------
         // まだ未実装
@@ -229,6 +350,7 @@ namespace Quarovan.WPFLib.Common
         Control,
         Effect,
         Animation,
+        Action,
     }
 
     // ---------------------------------------------------------------------
@@ -245,5 +367,11 @@ namespace Quarovan.WPFLib.Common
         Add,
         /// <summary>転送元の乗算</summary>
         Mul,
+        /// <summary>通常のアルファ合成</summary>
+        Normal,
+        /// <summary>Copyと同じ</summary>
+        TextureCopy = Copy,
+        /// <summary>Addと同じ</summary>
+        BlendAdd = Add,
     };
 }

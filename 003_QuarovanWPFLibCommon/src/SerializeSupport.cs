@@ -411,13 +411,6 @@ namespace Quarovan.WPFLib.Common {
         private static readonly string _nullprop = "_NullValue";
     }
 
-    //読み込みの形式を記述する。
-    public enum InstanceHandling {
-        None,  //dump、readともに無し
-        StoredCreateObject = 2, //dumpは常時生成しreadは決められた型を生成する場合(ex.vectorの3要素は何をしようがVectorの型でしか保存できない、シリアライズも)
-        StoredExistObject = 1 //dumpは常時保存しreadは現在のオブジェクトを使用する場合(ex.propを使用している場合、常に同じオブジェクト、Arrowの場合)
-    }
-
     public class SavedAttributeBase : Attribute {
         public SavedAttributeBase(Type converter, InstanceHandling handling, Type create) { //オブジェクトに使うコンバータ
             Converter = converter;

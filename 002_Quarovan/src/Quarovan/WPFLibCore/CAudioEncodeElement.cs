@@ -1,6 +1,5 @@
 using System;
 using Quarovan.WPFLib.Common;
-using Quarovan.WPFLib.Win32API;
 
 namespace Quarovan.WPFLibCore
 {

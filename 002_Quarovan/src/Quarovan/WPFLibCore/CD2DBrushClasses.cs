@@ -1,5 +1,4 @@
 using Quarovan.WPFLib.Common;
-using Quarovan.WPFLib.Win32API;
 
 namespace Quarovan.WPFLibCore
 {

@@ -1,7 +1,5 @@
 using System;
 using Quarovan.WPFLib.Common;
-using Quarovan.WPFLib.Win32API;
-using Quarovan.WPFLib.Win32API.Direct2D;
 
 namespace Quarovan.WPFLibCore
 {

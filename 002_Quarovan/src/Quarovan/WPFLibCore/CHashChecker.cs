@@ -1,4 +1,3 @@
-using Quarovan.WPFLib.Win32API;
 
 namespace Quarovan.WPFLibCore
 {

@@ -54,6 +54,26 @@ namespace Quarovan.WPFLibCore
             string message = ((CoreErrorCode)code).ToString();
             throw new CoreException(code, (Int32)hr, append2, message, targetclass2, errorid);
         }
+        /// <summary>
+        /// pParam is added to the append text after a line break.
+        /// </summary>
+        public static unsafe void ThrowExceptionReal(CoreErrorCode code, char* append, char* targetclass, char* pParam, int hr, int errorid)
+        {
+            string append2 = new string(append) + "\r\n" + new string(pParam);
+            string message = ((CoreErrorCode)code).ToString();
+            throw new CoreException(code, (Int32)hr, append2, message, new string(targetclass), errorid);
+        }
+        /// <summary>
+        /// The system text for an HRESULT or Win32 error code; 0 gives an empty string.
+        /// </summary>
+        public static string FormatMessage(int hr)
+        {
+            if (hr == 0)
+            {
+                return string.Empty;
+            }
+            return new System.ComponentModel.Win32Exception(hr).Message;
+        }
     }
     #endregion
 
@@ -96,6 +116,12 @@ namespace Quarovan.WPFLibCore
             targetclass2 = new string(targetclass);
             string message = ((CoreErrorCode)code).ToString();
             throw new CoreResourceException(code, (Int32)hr, append2, message, targetclass2, errorid);
+        }
+        public static unsafe void ThrowExceptionReal(CoreErrorCode code, char* append, char* targetclass, char* pParam, int hr, int errorid)
+        {
+            string append2 = new string(append) + "\r\n" + new string(pParam);
+            string message = ((CoreErrorCode)code).ToString();
+            throw new CoreResourceException(code, (Int32)hr, append2, message, new string(targetclass), errorid);
         }
     }
     #endregion

@@ -2,8 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Windows;
 using Quarovan.WPFLib.Common;
-using Quarovan.WPFLib.Win32API;
-using Quarovan.WPFLib.Win32API.Direct2D;
 
 namespace Quarovan.WPFLibCore
 {
