@@ -71,6 +71,8 @@ namespace TiltShiftStudio {
             this.MFCaps = CapsBoolChanger(info.IsInitMF);
             this.D3D10Ver = info.D3D10Device;
             this.WarpUse = UseBoolChanger(info.IsRunningWarp);
+            // Bound in the XAML; set last so the caps strings above are already in place.
+            this.DataContext = this;
         }
 
         /// <summary>

@@ -40,6 +40,7 @@ namespace TiltShiftStudio
                 {
                     new TiltShiftStudio.AlertWindow(this.MainWindow, TiltShiftStudio.Properties.Resources.Alert_IlligalWindowsVersion, VerStr).ShowDialog();
 	                Current.Shutdown();
+	                return;
                 }
                 
                 // コマンドライン引数解析

@@ -20,7 +20,6 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Quarovan.WPFLibCore;
-using Quarovan.WPFLib.Models.PhotoMovie;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
 using Quarovan.WPFLib.Control.PhotoMovie;
@@ -75,6 +74,7 @@ namespace TiltShiftStudio.ViewModels
                         worker = null;
                     }
                 }
+                base.Dispose(disposing);
             }
 
             public static bool RaiseReportHandler(CommonException exception, string message)
@@ -222,22 +222,22 @@ namespace TiltShiftStudio.ViewModels
                     }
                     UpdateAnimationData();
                     CalcCanvasSize();
-                    if ((MyStatus == PlayStatus.playing) && (IsPlaying == false))
+                    if ((MyStatus == PlayStatus.Preview) && (IsPlaying == false))
                     {
                         IsPlaying = true;
                     }
-                    else if ((MyStatus != PlayStatus.playing) && (IsPlaying == true))
+                    else if ((MyStatus != PlayStatus.Preview) && (IsPlaying == true))
                     {
                         IsPlaying = false;
                     }
                     switch (MyStatus)
                     {
-                        case PlayStatus.stop:
+                        case PlayStatus.Stop:
                             AttachActualData();
                             ActiveEditAnimation(true);
                             break;
-                        case PlayStatus.playing:
-                        case PlayStatus.exporting:
+                        case PlayStatus.Preview:
+                        case PlayStatus.PreRender:
                             ActiveEditAnimation(false);
                             break;
                     }
@@ -248,7 +248,7 @@ namespace TiltShiftStudio.ViewModels
                     {
                         SelectedKeyFrameIndex = -1;
                     }
-                    if (MyStatus == PlayStatus.stop)
+                    if (MyStatus == PlayStatus.Stop)
                     {
                         UpdateAnimationData();
                         ActiveEditAnimation(false);
@@ -539,7 +539,7 @@ namespace TiltShiftStudio.ViewModels
 
             public void PlayVideo()
             {
-                if (MyStatus != PlayStatus.playing)
+                if (MyStatus != PlayStatus.Preview)
                 {
                     SelectedKeyFrameIndex = -1;
                     DoPlay();
@@ -548,7 +548,7 @@ namespace TiltShiftStudio.ViewModels
 
             public void PauseVideo()
             {
-                if (MyStatus == PlayStatus.playing)
+                if (MyStatus == PlayStatus.Preview)
                 {
                     DoStop();
                 }
@@ -693,11 +693,11 @@ namespace TiltShiftStudio.ViewModels
 
             private void CalcCanvasSize()
             {
-                if (MyStatus == PlayStatus.playing)
+                if (MyStatus == PlayStatus.Preview)
                 {
                     CanvasSizePreview();
                 }
-                else if (MyStatus == PlayStatus.stop)
+                else if (MyStatus == PlayStatus.Stop)
                 {
                     CanvasSizeDesign();
                 }
@@ -1207,7 +1207,7 @@ namespace TiltShiftStudio.ViewModels
                 }
                 set
                 {
-                    if (_purchaseURL == value)
+                    if (_advertiseText == value)
                     {
                         return;
                     }
@@ -1348,7 +1348,7 @@ namespace TiltShiftStudio.ViewModels
                 }
             }
 
-            private ImageFormat _outputimageformat = ImageFormat.JPEG;
+            private ImageFormat _outputimageformat = ImageFormat.ImageJPEG;
             public ImageFormat OutputImageFormat
             {
                 get
@@ -1578,7 +1578,7 @@ namespace TiltShiftStudio.ViewModels
                         }
                         else
                         {
-                            AlertWindow aw = new AlertWindow(Application.Current.MainWindow, TiltShiftStudio.Properties.Resources.Alert_IlligalSourceFile, TiltShiftStudio.Properties.Resources.Header_Error + ExpoertVM.FileName);
+                            AlertWindow aw = new AlertWindow(Application.Current.MainWindow, TiltShiftStudio.Properties.Resources.Alert_IlligalSourceFile, TiltShiftStudio.Properties.Resources.Header_Error + filepath);
                             aw.Show();
                         }
                     }
@@ -2013,7 +2013,7 @@ namespace TiltShiftStudio.ViewModels
                     }
                     else
                     {
-                        AlertWindow aw = new AlertWindow(Application.Current.MainWindow, TiltShiftStudio.Properties.Resources.Alert_IlligalDropFile, TiltShiftStudio.Properties.Resources.Header_Error + ExpoertVM.FileName);
+                        AlertWindow aw = new AlertWindow(Application.Current.MainWindow, TiltShiftStudio.Properties.Resources.Alert_IlligalDropFile, TiltShiftStudio.Properties.Resources.Header_Error + filepath);
                         aw.Show();
                     }
                 }
@@ -2084,7 +2084,7 @@ namespace TiltShiftStudio.ViewModels
                     }
                     reader = XmlReader.Create(url);
                     XDocument xdoc = XDocument.Load(reader);
-                    CheckCurrentVersion(xdoc);
+                    e.Result = xdoc;
                 }
                 catch (System.Net.WebException wex)
                 {
@@ -2104,6 +2104,7 @@ namespace TiltShiftStudio.ViewModels
             }
             private void WorkerRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
             {
+                CheckCurrentVersion(e.Result as XDocument);
             }
             private void CheckCurrentVersion(XDocument xdoc)
             {
@@ -2383,7 +2384,7 @@ namespace TiltShiftStudio.ViewModels
                 OutputSetting();
                 ActiveEditAnimation(false);
                 EffectEnableOperation(true);
-                MyStatus = PlayStatus.exporting;
+                MyStatus = PlayStatus.PreRender;
             }
             private void OutputSetting()
             {
@@ -2838,7 +2839,7 @@ namespace TiltShiftStudio.ViewModels
             public bool ExportCancel()
             {
                 bool result = true;
-                if (MyStatus == PlayStatus.exporting)
+                if (MyStatus == PlayStatus.PreRender)
                 {
                     bool callbackresult = false;
                     ExportCancelRequest.Raise(new Confirmation { Content = this }, r =>

@@ -9,6 +9,7 @@ using System.Xml;
 using Quarovan.WPFLib.ViewModels;
 using Quarovan.WPFLib.Control.PhotoMovie;
 using Quarovan.WPFLib.Common;
+using PointConverter = Quarovan.WPFLib.Common.PointConverter;
 
 namespace TiltShiftStudio.ViewModels
 {

@@ -57,6 +57,7 @@ namespace TiltShiftStudio.ViewModels
         {
             //元に戻す
             vm.Audio.Source = Source;
+            vm.Audio.SourceDuration = SourceDuration;
             vm.Audio.BeginPosition = EditBeginPosition;
             vm.Audio.EndPosition = EditEndPosition;
             vm.AudioFadeInDuration = FadeInDuration;

@@ -8,13 +8,11 @@ using System.Runtime.CompilerServices;
 using System.Windows.Interactivity;
 using Microsoft.Win32;
 using Quarovan.WPFLib;
-using Quarovan.WPFLib.Mvvm.Command;
 using Telerik.Windows.Controls;
 using Quarovan.WPFLib.ViewModels;
 using TiltShiftStudio.ViewModels;
 using TiltShiftStudio.Properties;
 
-using Quarovan.WPFLib.Core.PhotoMovie;
 using Quarovan.WPFLib.Control;
 			
 namespace TiltShiftStudio.Views
@@ -46,6 +44,7 @@ namespace TiltShiftStudio.Views
             mv.FileOutElement = PreviewGridUC.PreviewArea;
             mv.AttachResource(TiltShiftStudio.Properties.Resources.MainViewResource);
             mv.Initialize();
+            SaveDataStorage.SetInitial(mv);
         }
 
         /// <summary>
@@ -90,6 +89,55 @@ namespace TiltShiftStudio.Views
             if (avm != null)
             {
                 avm.DropArgs = e;
+                avm.DropSourceFileCommand.Execute(null);
+            }
+        }
+
+        private void MediaButton_Checked(object sender, RoutedEventArgs e)
+        {
+            MainViewModel avm = this.DataContext as MainViewModel;
+            if (avm != null)
+            {
+                avm.MediaPlayCommand.Execute(null);
+            }
+        }
+
+        private void MediaButton_Unchecked(object sender, RoutedEventArgs e)
+        {
+            MainViewModel avm = this.DataContext as MainViewModel;
+            if (avm != null)
+            {
+                avm.MediaPauseCommand.Execute(null);
+            }
+        }
+
+        private void FocusSlider_DragStarted(object sender, System.Windows.Controls.Primitives.DragStartedEventArgs e)
+        {
+            MainViewModel avm = this.DataContext as MainViewModel;
+            if (avm != null)
+            {
+                avm.FocusSliderDragStartedCommand.Execute(null);
+            }
+        }
+
+        private void FocusSlider_DragCompleted(object sender, System.Windows.Controls.Primitives.DragCompletedEventArgs e)
+        {
+            MainViewModel avm = this.DataContext as MainViewModel;
+            if (avm != null)
+            {
+                avm.FocusSliderDragCompletedCommand.Execute(null);
+            }
+        }
+
+        /// <summary>
+        /// The button's Tag holds the address to open.
+        /// </summary>
+        private void LinkButton_Click(object sender, RoutedEventArgs e)
+        {
+            string url = ((FrameworkElement)sender).Tag as string;
+            if (string.IsNullOrEmpty(url) == false)
+            {
+                System.Diagnostics.Process.Start(url);
             }
         }
 

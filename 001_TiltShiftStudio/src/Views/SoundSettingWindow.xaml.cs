@@ -5,13 +5,8 @@ using System.Windows.Media.Animation;
 using Microsoft.Win32;
 using Quarovan.WPFLib.ViewModels;
 using Quarovan.WPFLib.ViewModels.PhotoMovie;
-using Quarovan.WPFLib.Mvvm.ViewModel;
 using Quarovan.WPFLib.Control;
-using Quarovan.WPFLib.Calculation;
-using Quarovan.WPFLib.Calculation.PhotoMovie;
 using Quarovan.WPFLib.Control.PhotoMovie;
-using Quarovan.WPFLib.Windows.Input;
-using Quarovan.WPFLib.Mvvm.Model;
 using System.ComponentModel;
 using Telerik.Windows.Controls;
 
@@ -107,7 +102,7 @@ namespace TiltShiftStudio.Views
                 _audiocontroler.Initialize(_playHandlerViewModel);
                 _audiocontroler.TriggerSelf();
                 _playHandlerViewModel.TriggerTime = 0;
-                _playHandlerViewModel.MyStatus = PlayStatus.STOP;
+                _playHandlerViewModel.MyStatus = PlayStatus.Stop;
                 avm.IsPlaying = false;
 
                 // Subscribed after the initial STOP assignment, so that setup change does not
@@ -121,9 +116,9 @@ namespace TiltShiftStudio.Views
         /// </summary>
         private void MediaButton_Checked(object sender, RoutedEventArgs e)
         {
-            if (PlayHandlerViewModel.MyStatus == PlayStatus.STOP)
+            if (PlayHandlerViewModel.MyStatus == PlayStatus.Stop)
             {
-                PlayHandlerViewModel.MyStatus = PlayStatus.PLAY;
+                PlayHandlerViewModel.MyStatus = PlayStatus.Preview;
                 SoundSettingViewModel avm = this.DataContext as SoundSettingViewModel;
                 if (avm != null)
                 {
@@ -134,9 +129,9 @@ namespace TiltShiftStudio.Views
 
         private void MediaButton_Unchecked(object sender, RoutedEventArgs e)
         {
-            if (PlayHandlerViewModel.MyStatus != PlayStatus.STOP)
+            if (PlayHandlerViewModel.MyStatus != PlayStatus.Stop)
             {
-                PlayHandlerViewModel.MyStatus = PlayStatus.STOP;
+                PlayHandlerViewModel.MyStatus = PlayStatus.Stop;
                 SoundSettingViewModel avm = this.DataContext as SoundSettingViewModel;
                 if (avm != null)
                 {
@@ -153,7 +148,7 @@ namespace TiltShiftStudio.Views
         {
             if (PlayHandlerViewModel != null)
             {
-                PlayHandlerViewModel.MyStatus = PlayStatus.STOP;
+                PlayHandlerViewModel.MyStatus = PlayStatus.Stop;
                 SoundSettingViewModel avm = this.DataContext as SoundSettingViewModel;
                 if (avm != null)
                 {
@@ -170,7 +165,7 @@ namespace TiltShiftStudio.Views
         {
             if (PlayHandlerViewModel != null)
             {
-                PlayHandlerViewModel.MyStatus = PlayStatus.STOP;
+                PlayHandlerViewModel.MyStatus = PlayStatus.Stop;
                 SoundSettingViewModel avm = this.DataContext as SoundSettingViewModel;
                 if (avm != null)
                 {
@@ -251,12 +246,12 @@ namespace TiltShiftStudio.Views
             SoundSettingViewModel avm = this.DataContext as SoundSettingViewModel;
             if (avm == null) return;
 
-            if (PlayHandlerViewModel.MyStatus == PlayStatus.PLAY
+            if (PlayHandlerViewModel.MyStatus == PlayStatus.Preview
                 && !avm.IsPlaying)
             {
                 avm.IsPlaying = true;
             }
-            else if (PlayHandlerViewModel.MyStatus != PlayStatus.PLAY
+            else if (PlayHandlerViewModel.MyStatus != PlayStatus.Preview
                 && avm.IsPlaying)
             {
                 avm.IsPlaying = false;

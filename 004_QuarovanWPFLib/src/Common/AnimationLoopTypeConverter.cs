@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Data;
 using Quarovan.WPFLib.Common.PhotoMovie;
-using Quarovan.WPFLibBasic;
 
 namespace Quarovan.WPFLib.Common
 {

@@ -154,6 +154,7 @@ namespace Quarovan.WPFLib.Common
 		Backward,
 		Random,
 		None,
+		Word,
 	}
 	public enum TextDelayType
 	{
@@ -166,11 +167,14 @@ namespace Quarovan.WPFLib.Common
 		/// 1.0 s.
 		/// </summary>
 		NoOverwrap,		//0.5秒遅延で1.5秒継続時、1.5秒が終了点　1.0秒以降はdrawしない
+		Monospace,
 	}
 	public enum PlayStage
     {
         Normal,
         Prev,
         Post,
+        /// <summary>進行時間(Normalと同じ)</summary>
+        Action = Normal,
     }
 }

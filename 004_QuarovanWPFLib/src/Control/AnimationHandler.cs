@@ -259,7 +259,7 @@ namespace Quarovan.WPFLib.Control
                         // its own. Its children are added recursively.
                         if (model.ViewModels != null)
                         {
-                            AddAnimation(model.ViewModels);
+                            AddAnimation((IList)model.ViewModels);
                         }
                         else
                         {
@@ -302,7 +302,7 @@ namespace Quarovan.WPFLib.Control
                 {
                     if (model.ViewModels != null)
                     {
-                        AddAnimation(model.ViewModels);
+                        AddAnimation((IList)model.ViewModels);
                     }
                     else
                     {
@@ -335,7 +335,7 @@ namespace Quarovan.WPFLib.Control
                     {
                         if (model.ViewModels != null)
                         {
-                            RemoveAnimation(model.ViewModels);
+                            RemoveAnimation((IList)model.ViewModels);
                         }
                         else if (_animationhash[model.HashKey] != null)
                         {
@@ -377,7 +377,7 @@ namespace Quarovan.WPFLib.Control
                 {
                     if (model.ViewModels != null)
                     {
-                        RemoveAnimation(model.ViewModels);
+                        RemoveAnimation((IList)model.ViewModels);
                     }
                     else if (_animationhash[model.HashKey] != null)
                     {

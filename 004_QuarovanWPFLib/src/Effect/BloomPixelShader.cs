@@ -5,8 +5,6 @@ using System.Windows.Interop;
 
 using Microsoft.Practices.Prism.Interactivity;
 
-using Quarovan.WPFLib.Animations;
-using Quarovan.WPFLib.Properties;
 using Quarovan.WPFLib.Control;
 using Quarovan.WPFLibCore;
 using Quarovan.WPFLib.Common;

@@ -1,7 +1,6 @@
 using System.Windows;
 using Microsoft.Practices.Prism.ViewModel;
 using Quarovan.WPFLibCore;
-using Quarovan.WPFLib.CanvasLayer;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Control;
 

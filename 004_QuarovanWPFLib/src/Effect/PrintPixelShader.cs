@@ -117,7 +117,7 @@ namespace Quarovan.WPFLib.Effect
                 // color[0].
                 if (Diff.Length == 0)
                 {
-                    throw new PhotoMovie.PhotoMovieException(
+                    throw new Common.PhotoMovie.PhotoMovieException(
                         BasicErrorCode.InvalidAplParameter,
                         "Render()/Diff count is zero.", GetType());
                 }
@@ -125,7 +125,7 @@ namespace Quarovan.WPFLib.Effect
                 // colours; for 5 levels that is 3 colours, for 4 levels it is 2.
                 if (DesignColors.Count < (Diff.Length + 1) / 2)
                 {
-                    throw new PhotoMovie.PhotoMovieException(
+                    throw new Common.PhotoMovie.PhotoMovieException(
                         BasicErrorCode.InvalidAplParameter,
                         "Render()/DesignColor count is too less.", GetType());
                 }

@@ -84,7 +84,7 @@ namespace Quarovan.WPFLib.Effect
 				{
 					if (src == null)
 					{
-						throw new PhotoMovie.PhotoMovieException(
+						throw new Common.PhotoMovie.PhotoMovieException(
 							BasicErrorCode.InvalidAplParameter, "src", GetType());
 					}
 

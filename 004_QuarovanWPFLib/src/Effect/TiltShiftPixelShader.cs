@@ -136,7 +136,7 @@ namespace Quarovan.WPFLib.Effect
 				// type that is not linear becomes Clip, and any focus type that is not linear
 				// becomes Circular.
 				TiltShiftBlurType blurtype = (BlurType == TiltShiftBlurType.Linear || BlurType == TiltShiftBlurType.リニア) ? TiltShiftBlurType.Linear : TiltShiftBlurType.Clip;
-				TiltShiftFocusType focustype = (FocusType == TiltShiftFocusType.Linear || FocusType == TiltShiftFocusType.リニア) ? TiltShiftFocusType.Linear : TiltShiftFocusType.Circular;
+				TiltShiftFocusType focustype = (FocusType == TiltShiftFocusType.Linear || FocusType == TiltShiftFocusType.線形) ? TiltShiftFocusType.Linear : TiltShiftFocusType.Circular;
 
 				// The gradient area is sent as the distance out to the end of the gradient,
 				// FocusArea plus GradArea, in every case except a linear focus with Clip blur,

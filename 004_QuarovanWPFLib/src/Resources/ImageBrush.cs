@@ -45,7 +45,7 @@ namespace Quarovan.WPFLib.Resources {
       if (String.IsNullOrEmpty(matrixpattern)) {
         matrixpattern = "BrushLocalMatrix";
       }
-      object matrixobj = Parent.GetPropValue(matrixpattern);
+      object matrixobj = ViewModelHelper.GetPropValue(Parent, matrixpattern);
       return matrixobj as DesignMatrix4x4;
     }
 

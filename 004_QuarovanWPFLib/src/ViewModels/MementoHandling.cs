@@ -6,7 +6,6 @@ using Quarovan.WPFLib.Control.PhotoMovie;
 using Quarovan.WPFLib.Common.PhotoMovie;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Model.PhotoMovie;
-using Quarovan.WPFLib.AppHandler;
 
 namespace Quarovan.WPFLib.ViewModels
 {

@@ -3,7 +3,7 @@ using Quarovan.WPFLib.Common;
 namespace Quarovan.WPFLibCore
 {
     #region CAudioEncodeCollection
-    public class CAudioEncodeCollection : CD2DResource
+    public partial class CAudioEncodeCollection : CD2DResource
     {
         /// <summary>
         /// Static unmanaged char pointer, shared by all instances and not tracked by the GC.

@@ -6,7 +6,7 @@ namespace Quarovan.WPFLibCore
     /// <summary>
     /// Per-glyph measurements for horizontal and vertical layout, all starting at zero.
     /// </summary>
-    public class CD2DLetterPathGeometry : CD2DResource
+    public partial class CD2DLetterPathGeometry : CD2DResource
     {
         public double AbcA
         {

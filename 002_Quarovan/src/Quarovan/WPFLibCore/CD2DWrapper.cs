@@ -154,7 +154,7 @@ namespace Quarovan.WPFLibCore
     /// The effect variable wrappers below share one pattern: the pointer is zero after
     /// construction, and Attach overwrites it without any ownership transfer.
     /// </summary>
-    public class CD3D10EffectResourceVar {
+    public partial class CD3D10EffectResourceVar {
         IntPtr m_pVar;
         private static unsafe char* s_pMyClass;
 
@@ -166,7 +166,7 @@ namespace Quarovan.WPFLibCore
         }
     };
     
-    public class CD3D10EffectScalarVar {
+    public partial class CD3D10EffectScalarVar {
         IntPtr m_pVar;
         private static unsafe char* s_pMyClass;
 
@@ -178,7 +178,7 @@ namespace Quarovan.WPFLibCore
         }
     };
     
-    public class CD3D10EffectScalarArrayVar {
+    public partial class CD3D10EffectScalarArrayVar {
         IntPtr m_pVar;
         private static unsafe char* s_pMyClass;
 
@@ -190,7 +190,7 @@ namespace Quarovan.WPFLibCore
         }
     };
     
-    public class CD3D10EffectVectorVar {
+    public partial class CD3D10EffectVectorVar {
         IntPtr m_pVar;
         private static unsafe char* s_pMyClass;
 
@@ -202,7 +202,7 @@ namespace Quarovan.WPFLibCore
         }
     };
     
-    public class CD3D10EffectMatrixVar {
+    public partial class CD3D10EffectMatrixVar {
         IntPtr m_pVar;
         private static unsafe char* s_pMyClass;
 

@@ -1,6 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Windows;
 using Quarovan.MFCommon;
+using Quarovan.WPFLib.Common;
 
 namespace Quarovan.WPFLibCore
 {
@@ -8,7 +10,7 @@ namespace Quarovan.WPFLibCore
     /// Static facade over the native engine exports; every member forwards to DLL and keeps no
     /// state of its own.
     /// </summary>
-    public static class CD3D10Wrapper
+    public static partial class CD3D10Wrapper
     {
         private static unsafe char* s_pMyClass;
 
@@ -88,6 +90,15 @@ namespace Quarovan.WPFLibCore
         public static unsafe string GetStartLog()
         {
             return new string(DLL.CXGetStartLog());
+        }
+
+        /// <summary>
+        /// rc の四隅を dest に入れ、matrix で変換する。
+        /// </summary>
+        public static void CalcD3DSquarePoly(Rect rc, CD3DSquarePoly dest, DesignMatrix4x4 matrix)
+        {
+            PolyCalculator.SetPolyRect(dest, rc);
+            PolyCalculator.Mul(dest, matrix);
         }
     }
 

@@ -2,7 +2,7 @@
 namespace Quarovan.WPFLibCore
 {
     #region CHashChecker
-    public class CHashChecker
+    public partial class CHashChecker
     {
         /// <summary>
         /// Unmanaged char pointer held statically; the GC never tracks or frees what it points to.

@@ -24,8 +24,7 @@ namespace Quarovan.WPFLibCore
             InnerErrorCodeMessage = FormatMessage(errorcode);
         }
         /// <summary>
-        /// Forwards a pParam argument; no ThrowExceptionReal overload taking it appears in this
-        /// class.
+        /// Forwards a pParam argument to the six-argument ThrowExceptionReal, with hr 0.
         /// </summary>
         public static unsafe void ThrowExceptionNoReg(CoreErrorCode code, char* append, char* targetclass, char* pParam, int errorid)
         {

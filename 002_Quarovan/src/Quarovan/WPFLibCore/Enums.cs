@@ -33,10 +33,13 @@ namespace Quarovan.WPFLibCore
     #endregion
 
     #region D3DTextureBits
+    /// <summary>
+    /// テクスチャの画素形式。UNorm8 と Bgra8Unorm は同じ 8bit BGRA 形式の別表記。
+    /// </summary>
     public enum D3DTextureBits
     {
-        UNorm8,
-        Bgra8Unorm,
+        UNorm8 = 0,
+        Bgra8Unorm = UNorm8,
     }
     #endregion
 

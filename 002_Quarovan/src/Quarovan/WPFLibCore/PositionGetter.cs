@@ -8,18 +8,14 @@ namespace Quarovan.WPFLibCore
     #region PositionGetter
     public class PositionGetter
     {
-        /// <summary>
-        /// Typed as ValueType, so any struct may be stored; readers must cast and will fail if it
-        /// is not a Point.
-        /// </summary>
-        public ValueType Pos
+        public Point Pos
         {
-            get { return this.pos;}
+            get { return (Point)this.pos;}
             set { this.pos = value; }
         }
-        public ValueType Vect
+        public Point Vect
         {
-            get { return this.vect; }
+            get { return (Point)this.vect; }
             set { this.vect = value; }
         }
         /// <summary>

@@ -26,6 +26,7 @@ namespace Quarovan.WPFLib.Common.PhotoMovie
 		ResourceDataNameIsEmpty = 1505,
 		AlreadyRegisteredTargetResourceDataName = 1506,
 		FailedToAttachModelData = 1600,
+		NoResourceForAnimationElement = 1601,
 		Unimplemented = 9999,
 	}
 	public enum StockType

@@ -3,7 +3,6 @@ using System.Linq;
 using Quarovan.WPFLib.Common;
 using System.Windows;
 using Quarovan.WPFLib.Effect;
-using Quarovan.WPFLibBasic;
 using Quarovan.WPFLibCore;
 
 namespace Quarovan.WPFLib.Common.PhotoMovie

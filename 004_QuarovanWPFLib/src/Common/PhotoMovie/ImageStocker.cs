@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Quarovan.WPFLibBasic;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLibCore;
 

@@ -27,7 +27,7 @@ namespace Quarovan.WPFLib.Common.PhotoMovie
         {
             // 元のトキストをストッカーに返します・
             //
-            if (this.MyType == StockType.Raw)
+            if (this.MyType == StockType.CanReduce)
             {
                 ImageStocker.Release(this.MyKey);
             }

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Quarovan.WPFLib.Animation;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Resources;
 using Quarovan.WPFLib.Common.PhotoMovie;

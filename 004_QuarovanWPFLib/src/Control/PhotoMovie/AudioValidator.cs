@@ -4,6 +4,7 @@ using System.Windows;
 using Quarovan.WPFLibCore;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Audio;
+using static Quarovan.WPFLib.Control.BasicChildControlBase;
 
 /// <summary>
 /// Checks an audio file by opening it in a short-lived AudioPlay and records its duration.

@@ -12,7 +12,6 @@ using Quarovan.WPFLib.Resources;
 using Quarovan.WPFLib.ViewModels;
 using Quarovan.WPFLib.ViewModels.PhotoMovie;
 using Quarovan.WPFLib.Common.PhotoMovie;
-using Quarovan.WPFLib.PhotoMovieEx.Transition;
 
 namespace Quarovan.WPFLib.Control.PhotoMovie
 {

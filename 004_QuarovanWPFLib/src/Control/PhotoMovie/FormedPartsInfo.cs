@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Quarovan.WPFLibCore.Wrapper;
 using Quarovan.WPFLibCore;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Control.PhotoMovie;

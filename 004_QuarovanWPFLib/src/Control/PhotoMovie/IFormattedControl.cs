@@ -5,7 +5,6 @@ using Quarovan.WPFLib.Control;
 using Quarovan.WPFLib.Control.PhotoMovie;
 using Quarovan.WPFLib.Model.PhotoMovie;
 using Quarovan.WPFLib.ViewModels.PhotoMovie;
-using Quarovan.WPFLib.AppHandler;
 
 namespace Quarovan.WPFLib.Control.PhotoMovie
 {

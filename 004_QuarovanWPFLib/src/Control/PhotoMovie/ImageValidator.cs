@@ -6,6 +6,7 @@ using System.Windows.Media.Imaging;
 using Quarovan.WPFLibCore;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
+using static Quarovan.WPFLib.Control.BasicChildControlBase;
 
 /// <summary>
 /// Checks a picture or video source and, when it opens, records its size, duration, frame rate and

@@ -1,5 +1,4 @@
 using Quarovan.WPFLib.Common;
-using Quarovan.WPFLib.Control.Common;
 using Quarovan.WPFLib.Resources;
 using Quarovan.WPFLib.Effect;
 using Quarovan.WPFLib.ViewModels;

@@ -7,7 +7,6 @@ using System.Collections;
 using System.Collections.ObjectModel;
 using Quarovan.WPFLib.Resources;
 using Quarovan.WPFLib.Control;
-using Quarovan.WPFLibCore.Control;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
 using Quarovan.WPFLibCore.View;

@@ -6,7 +6,6 @@ using System.Collections.Specialized;
 using System.Reflection;
 using System.Windows;
 using Quarovan.WPFLib.Common;
-using Quarovan.WPFLib.Control.Animation;
 using Quarovan.WPFLib.Effect;
 using Quarovan.WPFLib.Resources;
 using Quarovan.WPFLib.ViewModels;
@@ -608,7 +607,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             return ShaderNeedsArea(GetActiveEffects(), szSrc, 1.0, 1.0);
         }
 
-        protected void DoStagingPixelShader(CD2DRenderTarget rendertarget, DesignTexture src, Rect rcSrc, Rect rcDest, DesignMatrix4x4 matrix, bool cansrcdispose, bool alphablend, DesignMatrix4x4 maskarea)
+        protected void DoStagingPixelShader(CD2DRenderTarget rendertarget, DesignTexture src, Rect rcSrc, Rect rcDest, DesignMatrix4x4 matrix, bool cansrcdispose, bool alphablend, DesignMatrix4x4 maskarea = null)
         {
             var effects = GetActiveEffects();
             DoPixelShader(effects, rendertarget, src, rcSrc, rcDest, matrix, 1.0, 1.0, cansrcdispose, alphablend, maskarea);

@@ -13,7 +13,6 @@ using Quarovan.WPFLib.Effect;
 using Quarovan.WPFLib.ViewModels;
 using Quarovan.WPFLib.ViewModels.PhotoMovie;
 using Quarovan.WPFLibCore;
-using Microsoft.Practices.Prism.Regions;
 using Quarovan.WPFLib.Behavior;
 
 #endregion Using Directives

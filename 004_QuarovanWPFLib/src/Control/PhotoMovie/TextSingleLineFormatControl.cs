@@ -5,9 +5,6 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
     using Quarovan.WPFLib.Behavior;
     using Quarovan.WPFLib.Common;
     using Quarovan.WPFLib.Control.PhotoMovie;
-    using Quarovan.WPFLib.Picture;
-    using Quarovan.WPFLib.Movie;
-    using Quarovan.WPFLib.ViewModels.Common;
     using Quarovan.WPFLib.ViewModels.PhotoMovie;
     using Quarovan.WPFLibCore;
     using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
@@ -672,7 +669,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             get
             {
                 // Any animation type other than the default counts as applying to all.
-                if (AnimationType != default(TextFormatterAnimationType))
+                if (AnimationType != default(TextAnimationType))
                     return true;
                 return false;
             }

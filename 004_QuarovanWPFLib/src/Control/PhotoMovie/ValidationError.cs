@@ -6,6 +6,12 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
 	public enum ValidationError
 	{
 		Success,
+		/// <summary>
+		/// Success の別名(呼び出し元ごとの綴り)
+		/// </summary>
+		None = Success,
+		OK = Success,
+		Ok = Success,
 		TargetNotExist,
 		TargetFormatError,
 	}

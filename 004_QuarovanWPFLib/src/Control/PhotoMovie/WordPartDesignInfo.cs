@@ -121,7 +121,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             // The parent matrix and the offset are combined in a different order for APPEAR than
             // for the other animation types. The hit-test matrix below repeats this choice, so
             // change both together.
-            if (Parent.AnimationType == AnimationType.APPEAR) 
+            if (Parent.AnimationType == TextAnimationType.Letter) 
             {
                 MatrixCalculator.Mul(matrix1, Parent.GetRenderMatrix(this, rendertarget));
                 MatrixCalculator.MatrixTranslation(matrix1, OffsetX, OffsetY, 0);
@@ -152,7 +152,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
 
             // Calculates a matrix for hit testing.
             DesignMatrix4x4 matrix2 = new DesignMatrix4x4();
-            if (Parent.AnimationType == AnimationType.APPEAR) 
+            if (Parent.AnimationType == TextAnimationType.Letter) 
             {
                 MatrixCalculator.Mul(matrix2, Parent.GetRenderMatrix(this, rendertarget));
                 MatrixCalculator.MatrixTranslation(matrix2, OffsetX, OffsetY, 0);
@@ -212,7 +212,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             {
                 // Under APPEAR each character aligns to its own glyph box. Otherwise all
                 // characters share the parent's alignment.
-                if (Parent.AnimationType == AnimationType.APPEAR)
+                if (Parent.AnimationType == TextAnimationType.Letter)
                 {
                     return PrevBearing;
                 }
@@ -227,7 +227,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
         {
             get
             {
-                if (Parent.AnimationType == AnimationType.APPEAR)
+                if (Parent.AnimationType == TextAnimationType.Letter)
                 {
                     return TopPosition;
                 }
@@ -242,7 +242,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
         {
             get
             {
-                if (Parent.AnimationType == AnimationType.APPEAR)
+                if (Parent.AnimationType == TextAnimationType.Letter)
                 {
                     return _geometry.AbcA + _geometry.AbcB;
                 }
@@ -257,7 +257,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
         {
             get
             {
-                if (Parent.AnimationType == AnimationType.APPEAR)
+                if (Parent.AnimationType == TextAnimationType.Letter)
                 {
                     return _geometry.BaseLine;
                 }

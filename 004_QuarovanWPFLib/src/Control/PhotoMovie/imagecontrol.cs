@@ -8,7 +8,6 @@ using Quarovan.WPFLib.Behavior;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
 using Quarovan.WPFLib.Effect;
-using Quarovan.WPFLib.Utility.PhotoMovie;
 using Quarovan.WPFLib.ViewModels.PhotoMovie;
 using Quarovan.WPFLibCore;
 

@@ -5,6 +5,7 @@ using System.Xml;
 using System.Xml.XPath;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
+using PointConverter = Quarovan.WPFLib.Common.PointConverter;
 
 namespace Quarovan.WPFLib.Model.PhotoMovie
 {

@@ -2,7 +2,6 @@ using System.Xml;
 using System.Collections.Generic;
 using System.Xml.XPath;
 using Quarovan.WPFLibCore;
-using Quarovan.WPFLibCore.Wrapper;
 using Quarovan.WPFLib.Control.PhotoMovie;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;

@@ -8,8 +8,6 @@ using Quarovan.WPFLib.ViewModels;
 using Quarovan.WPFLib.ViewModels.PhotoMovie;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
-using Quarovan.WPFLib.AppHandler;
-using Quarovan.WPFLib.Extension.Animation;
 
 namespace Quarovan.WPFLib.Model.PhotoMovie
 {

@@ -4,6 +4,7 @@ using System.Xaml;
 using System.ComponentModel;
 
 using Quarovan.WPFLib.Common;
+using ThicknessConverter = Quarovan.WPFLib.Common.ThicknessConverter;
 
 namespace Quarovan.WPFLib.Model.PhotoMovie
 {

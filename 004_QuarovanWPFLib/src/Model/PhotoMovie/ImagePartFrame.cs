@@ -5,6 +5,7 @@ using System.ComponentModel;
 
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
+using ThicknessConverter = Quarovan.WPFLib.Common.ThicknessConverter;
 
 namespace Quarovan.WPFLib.Model.PhotoMovie
 {

@@ -3,6 +3,7 @@ using System.Windows.Media.Media3D;
 using System.Xml.XPath;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
+using PointConverter = Quarovan.WPFLib.Common.PointConverter;
 
 namespace Quarovan.WPFLib.Model.PhotoMovie
 {

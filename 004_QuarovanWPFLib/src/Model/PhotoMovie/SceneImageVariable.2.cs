@@ -6,6 +6,8 @@ using System.Xaml;
 
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
+using PointConverter = Quarovan.WPFLib.Common.PointConverter;
+using ThicknessConverter = Quarovan.WPFLib.Common.ThicknessConverter;
 
 namespace Quarovan.WPFLib.Model.PhotoMovie
 {

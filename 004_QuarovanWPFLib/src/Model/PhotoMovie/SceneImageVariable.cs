@@ -5,6 +5,8 @@ using System.Xml;
 using System.Xml.XPath;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
+using PointConverter = Quarovan.WPFLib.Common.PointConverter;
+using ThicknessConverter = Quarovan.WPFLib.Common.ThicknessConverter;
 
 namespace Quarovan.WPFLib.Model.PhotoMovie
 {

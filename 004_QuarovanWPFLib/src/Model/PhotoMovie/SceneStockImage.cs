@@ -6,6 +6,7 @@ using System.Xaml;
 
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
+using ThicknessConverter = Quarovan.WPFLib.Common.ThicknessConverter;
 
 namespace Quarovan.WPFLib.Model.PhotoMovie
 {

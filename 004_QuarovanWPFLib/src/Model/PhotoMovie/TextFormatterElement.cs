@@ -1,6 +1,5 @@
 using Microsoft.Practices.Prism.ViewModel;
 using Quarovan.WPFLib.Common;
-using Quarovan.WPFLib.Common.Serializer;
 
 namespace Quarovan.WPFLib.Model.PhotoMovie
 {

@@ -1,4 +1,3 @@
-using Quarovan.WPFLib.Common.Serializer;
 
 namespace Quarovan.WPFLib.Model.PhotoMovie
 {

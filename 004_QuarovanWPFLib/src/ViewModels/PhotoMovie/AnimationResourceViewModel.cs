@@ -4,6 +4,7 @@ using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
 using Quarovan.WPFLib.Model.PhotoMovie;
 using Microsoft.Practices.Prism.ViewModel;
+using PhotoMovieErrorCode = Quarovan.WPFLib.Common.PhotoMovie.ErrorCode;
 
 namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 {

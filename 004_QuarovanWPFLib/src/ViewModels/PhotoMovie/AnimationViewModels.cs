@@ -11,7 +11,6 @@ using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
 using Quarovan.WPFLib.Model.PhotoMovie;
 using M = Quarovan.WPFLib.Model.PhotoMovie;
-using Quarovan.WPFLib.Common.ConverterManager;
 
 namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 {
@@ -225,6 +224,7 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
         /// <summary>
         /// Exponent of the power easing curve, stored on the model without a range check.
         /// </summary>
+        [Converter(typeof(DoubleConverter))]
         public double Power
         {
             get { return _powerdoubleanimation.Power; }
@@ -234,6 +234,7 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
                 RaisePropertyChanged("Power");
             }
         }
+        [Converter(typeof(EasingModeConverter))]
         public EasingMode EasingMode
         {
             get { return _powerdoubleanimation.EasingMode; }

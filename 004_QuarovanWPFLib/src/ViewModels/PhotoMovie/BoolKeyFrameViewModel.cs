@@ -48,7 +48,7 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
         }
 
 
-        [Converter(typeof(EnumConverter<Visibility>))]
+        [Converter(typeof(BoolConverter))]
         public override object Value
         {
             get { return _boolkeyframe.Value; }

@@ -532,7 +532,7 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
             foreach (var submodel in this.AudioElements)
             {
                 submodel.RecalcLists();
-                var sx = submodel.AttachedModel as Audio;
+                var sx = submodel.AttachedModel as Model.PhotoMovie.Audio;
                 this._contexthandler.AudioElements.Add(sx);
             }
 

@@ -1,9 +1,9 @@
 using System;
 using System.ComponentModel;
-using WPFLibBasic;
 using Quarovan.WPFLib.Model.PhotoMovie;
 using Quarovan.WPFLib.Common.PhotoMovie;
 using Quarovan.WPFLib.Common;
+using DoubleConverter = Quarovan.WPFLib.Common.DoubleConverter;
 
 namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 {

@@ -6,7 +6,6 @@ using System.Xml.XPath;
 using Quarovan.WPFLibCore;
 using Quarovan.WPFLib.Common.PhotoMovie;
 using Quarovan.WPFLib.Common;
-using Quarovan.WPFLib.AppHandler;
 using Quarovan.WPFLib.Model.PhotoMovie;
 
 namespace Quarovan.WPFLib.ViewModels.PhotoMovie

@@ -5,6 +5,9 @@ using System.Windows;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
 using Quarovan.WPFLib.Model.PhotoMovie;
+using DoubleConverter = Quarovan.WPFLib.Common.DoubleConverter;
+using PointConverter = Quarovan.WPFLib.Common.PointConverter;
+using RectConverter = Quarovan.WPFLib.Common.RectConverter;
 
 namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 {

@@ -9,6 +9,7 @@ using System.ComponentModel;
 using Quarovan.WPFLib.Model.PhotoMovie;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
+using DoubleConverter = Quarovan.WPFLib.Common.DoubleConverter;
 
 namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 {

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
 using Quarovan.WPFLib.Model.PhotoMovie;
+using DoubleConverter = Quarovan.WPFLib.Common.DoubleConverter;
 
 namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Quarovan.WPFLib.Common;
-using Quarovan.WPFLib.Common.Errors;
 using Quarovan.WPFLib.Common.PhotoMovie;
 using Quarovan.WPFLib.Model.PhotoMovie;
 using DoubleConverter = Quarovan.WPFLib.Common.DoubleConverter;

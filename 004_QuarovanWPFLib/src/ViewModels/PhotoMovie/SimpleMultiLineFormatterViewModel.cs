@@ -7,6 +7,7 @@ using System.Windows.Media.Animation;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
 using Quarovan.WPFLib.Model.PhotoMovie;
+using DoubleConverter = Quarovan.WPFLib.Common.DoubleConverter;
 
 namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 {

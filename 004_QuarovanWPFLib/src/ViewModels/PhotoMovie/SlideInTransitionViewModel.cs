@@ -3,6 +3,7 @@ using System.Windows;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
 using Quarovan.WPFLib.Model.PhotoMovie;
+using PointConverter = Quarovan.WPFLib.Common.PointConverter;
 
 namespace Quarovan.WPFLib.ViewModels.PhotoMovie {
 

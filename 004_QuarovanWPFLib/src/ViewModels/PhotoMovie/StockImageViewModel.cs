@@ -5,6 +5,8 @@ using System.Windows;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
 using Quarovan.WPFLib.Model.PhotoMovie;
+using DoubleConverter = Quarovan.WPFLib.Common.DoubleConverter;
+using RectConverter = Quarovan.WPFLib.Common.RectConverter;
 
 namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 {

@@ -8,6 +8,9 @@ using System.Collections.Specialized;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
 using Quarovan.WPFLib.Model.PhotoMovie;
+using DoubleConverter = Quarovan.WPFLib.Common.DoubleConverter;
+using FontStyleConverter = Quarovan.WPFLib.Common.FontStyleConverter;
+using FontWeightConverter = Quarovan.WPFLib.Common.FontWeightConverter;
 
 namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 {

@@ -1,0 +1,112 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows;
+using System.Xml;
+using Quarovan.WPFLib.Common;
+using Quarovan.WPFLib.Common.PhotoMovie;
+using Quarovan.WPFLib.Model.PhotoMovie;
+using Xunit;
+
+namespace Tests
+{
+    public class ModelTests
+    {
+        const string Document =
+            "<ContextHandler BgColor='0.1,0.2,0.3,1'><SceneElements>" +
+            "<Scene Name='RenderScene' Duration='00:00:05'><ChildElements>" +
+            "<DesignCanvas Name='Canvas' Width='1' Height='1' BgColor='0,0,0,1'>" +
+            "<Variables><ImageVariable Name='Image01' Pitch='1.5'><Effects><BrightnessEffect Brightness='0.25'/></Effects></ImageVariable></Variables>" +
+            "<Animations><SplineDoubleAnimation TargetName='Image01.Pitch' From='0.5' To='2' Duration='0.5' Spline='0.1,0.2,0.3,0.4'>" +
+            "<EasingFunction><BackEase Amplitude='0.7' EasingMode='EaseIn'/></EasingFunction></SplineDoubleAnimation></Animations>" +
+            "</DesignCanvas></ChildElements></Scene></SceneElements></ContextHandler>";
+
+        static ContextHandler Load(string xml)
+        {
+            var path = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(path, xml);
+                var handler = new ContextHandler();
+                handler.AttachFile(path, true);
+                return handler;
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        static string Dump(ContextHandler handler)
+        {
+            var doc = new XmlDocument();
+            handler.Output(doc, doc);
+            return doc.OuterXml;
+        }
+
+        [Fact]
+        public void SceneDocumentLoadsAndRoundTrips()
+        {
+            var handler = Load(Document);
+            Assert.Equal(0.2, handler.BgColor.Green);
+            var scene = Assert.IsType<Scene>(handler.SceneElements.Single());
+            Assert.Equal("RenderScene", scene.Name);
+            Assert.Equal(50000000L, scene.Duration);
+            var canvas = Assert.IsType<DesignCanvas>(scene.ChildElements.Single());
+            Assert.Equal(1.0, canvas.BgColor.Alpha);
+            var image = Assert.IsType<ImageVariable>(canvas.Variables.Single());
+            Assert.Equal(1.5, image.Pitch);
+            Assert.Equal(0.25, Assert.IsType<BrightnessEffect>(image.Effects.Single()).Brightness);
+            var anim = Assert.IsType<SplineDoubleAnimation>(canvas.Animations.Single());
+            Assert.Equal("Image01.Pitch", anim.TargetName);
+            Assert.Equal(2.0, anim.To);
+            Assert.True(anim.Duration.IsTimeRate);
+            Assert.Equal(0.5, anim.Duration.TimeRate);
+            Assert.Equal(0.3, anim.Spline.PT2.X);
+            var ease = Assert.IsType<BackEase>(anim.EasingFunction);
+            Assert.Equal(0.7, ease.Amplitude);
+            Assert.Equal("EaseIn", ease.PickAttribute("EasingMode").TargetString);
+            Assert.Same(handler, ease.Handler);
+
+            // Written to a file and read again, and cloned, the document comes out the same.
+            var path = Path.GetTempFileName();
+            try
+            {
+                handler.Output(path);
+                var again = new ContextHandler();
+                again.AttachFile(path, true);
+                Assert.Equal(Dump(handler), Dump(again));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+            Assert.Equal(Dump(handler), Dump(handler.Clone()));
+        }
+
+        [Fact]
+        public void UnknownElementAndBadValueGiveLibraryErrors()
+        {
+            // Child lists are reached through reflection (AddXxx), which wraps the library's error.
+            var ex = Assert.Throws<TargetInvocationException>(() => Load("<ContextHandler><SceneElements><NoSuchScene/></SceneElements></ContextHandler>"));
+            var pm = Assert.IsType<PhotoMovieException>(ex.InnerException);
+            Assert.Equal((int)ErrorCode.FailedToCreateObject, pm.Code);
+
+            var scene = (Scene)Load("<ContextHandler><SceneElements><Scene Duration='five'/></SceneElements></ContextHandler>").SceneElements.Single();
+            Assert.Throws<ResourceException>(() => scene.Duration);
+        }
+
+        [Fact]
+        public void StairsResourceReadsStockObject()
+        {
+            ObjectCreator.AddStockObject(new StringReader(
+                "<StockObjects xmlns:r='Quarovan.Resource'><StairsResource r:Name='ModelTests.Stairs' DataType='Point' FrameRate='30' BeginTime='00:00:01'>0,0; 0.5,1</StairsResource></StockObjects>"), "");
+            var stairs = new StairsResource();
+            stairs.Analyse(ObjectCreator.GetStockObject("ModelTests.Stairs"));
+            Assert.Equal(10000000L, stairs.BeginTime);
+            Assert.Equal(AnimationDataType.Point, stairs.DataType);
+            Assert.Equal(30.0, stairs.FrameRate);
+            Assert.Equal(new object[] { new Point(0, 0), new Point(0.5, 1) }, stairs.Data);
+        }
+    }
+}
