@@ -11,7 +11,6 @@ using Quarovan.WPFLib.Control;
 using Quarovan.WPFLib.Control.PhotoMovie;
 using Quarovan.WPFLib.ViewModels.PhotoMovie;
 using Quarovan.WPFLib.Model.PhotoMovie;
-using Quarovan.WPFLib.Extension.Animation;
 
 
 namespace Quarovan.WPFLib.AppHandler

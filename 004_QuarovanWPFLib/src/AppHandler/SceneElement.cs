@@ -7,9 +7,6 @@ using Quarovan.WPFLib.ViewModels.PhotoMovie;
 using Quarovan.WPFLib.Common;
 using Microsoft.Practices.Prism.ViewModel;
 using System.Collections;
-using Microsoft.Practices.Prism.Logging;
-using Microsoft.Practices.Prism.Interfaces;
-using Quarovan.Basic.Logging;
 
 
 namespace Quarovan.WPFLib.AppHandler

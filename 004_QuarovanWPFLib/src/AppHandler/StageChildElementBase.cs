@@ -3,7 +3,6 @@ using System.Windows;
 using Quarovan.WPFLib.ViewModels;
 using Quarovan.WPFLib.ViewModels.PhotoMovie;
 using Quarovan.WPFLib.Common;
-using Quarovan.Basic.Controls;
 
 namespace Quarovan.WPFLib.AppHandler
 {

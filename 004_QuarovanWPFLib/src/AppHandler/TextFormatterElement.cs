@@ -2,7 +2,6 @@ using System.Windows;
 using Quarovan.WPFLib.ViewModels.PhotoMovie;
 using Microsoft.Practices.Prism.ViewModel;
 using Quarovan.WPFLib.Common;
-using Quarovan.Basic.Controls;
 
 
 namespace Quarovan.WPFLib.AppHandler
