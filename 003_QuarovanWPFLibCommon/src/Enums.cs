@@ -350,7 +350,8 @@ namespace Quarovan.WPFLib.Common
         Control,
         Effect,
         Animation,
-        Action,
+        /// <summary>実行時オブジェクト(Controlと同じ)</summary>
+        Action = Control,
     }
 
     // ---------------------------------------------------------------------

@@ -736,6 +736,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
 		                case SinkExtendParamType.String:
 		                case SinkExtendParamType.Image:
 		                case SinkExtendParamType.RawData:
+		                case SinkExtendParamType.H264ExtendParam:
 		                    create.SetValue(name, param.ValueString );
 		                    break;
 		            }
