@@ -79,6 +79,11 @@ namespace Quarovan.WPFLib.Effect
             DoBind(MaskRevProperty, source);
             DoBind(MaskUseAlphaProperty, source);
             DoBind(AnimationsProperty, source);
+            var vm = source as Quarovan.WPFLib.ViewModels.PencilViewModelBase;
+            if (vm != null)
+            {
+                vm.ActualDelegate = ActualValueGetter;
+            }
         }
 
         protected static void DoBind(DependencyObject target, DependencyProperty dp, object source)
@@ -481,7 +486,8 @@ namespace Quarovan.WPFLib.Effect
 
         public object ActualValueGetter(string prop)
         {
-            return Parent.ActualValueGetter(prop);
+            System.Reflection.PropertyInfo pi = GetType().GetProperty(prop);
+            return pi == null ? null : pi.GetValue(this, null);
         }
 
         public object GetControl(string name)
