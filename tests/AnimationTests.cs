@@ -66,6 +66,8 @@ namespace Tests
             element.ActiveAnimationLoop = AnimationLoopType.Loop;
             element.ActiveAnimationLoopCount = 2;
             Assert.Equal(0.5, handler.GetAnimateValue(Element.ScaleProperty, 6250000L));
+            // The nearest trigger follows the same loop: 0.8 s is 0.3 s into the second loop.
+            Assert.Equal(2500000L, handler.GetControler("Scale").GetNearestTriggerTime(8000000L));
         }
     }
 }

@@ -60,11 +60,13 @@ namespace Quarovan.WPFLib.Control
         }
 
         /// <summary>
-        /// time以前で最も近い、アニメーションの開始か終了の時刻(無ければ0)
+        /// time以前で最も近い、アニメーションの開始か終了の時刻(無ければ0)。
+        /// ループ中はGetValueと同じく1周の中の時刻で求めます。
         /// </summary>
         public long GetNearestTriggerTime(long time)
         {
             long span = Parent.AnimationDuration;
+            time = LoopTime(time, ref span);
             long ret = 0;
             foreach (AnimationAction action in _actions)
             {

@@ -247,13 +247,14 @@ namespace Quarovan.WPFLib.Control
 
         #region Time
         /// <summary>
-        /// 親から見た現在時刻(既定は親の時刻、書き込みは無視)
+        /// 親から見た現在時刻(既定は親の時刻)。書き込んだ時刻は、親の時刻を書き戻すまで保ちます
         /// </summary>
         public virtual long CurrentTime
         {
-            get { return ParentControl == null ? 0 : ParentControl.CurrentTime; }
-            protected set { }
+            get { return _currenttime ?? (ParentControl == null ? 0 : ParentControl.CurrentTime); }
+            protected set { _currenttime = ParentControl != null && value == ParentControl.CurrentTime ? (long?)null : value; }
         }
+        private long? _currenttime;
 
         /// <summary>
         /// 表示期間(既定は親の内容の長さ)

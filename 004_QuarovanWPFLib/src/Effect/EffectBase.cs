@@ -429,7 +429,7 @@ namespace Quarovan.WPFLib.Effect
         }
         #endregion
 
-        #region IBasicChildControl (時間とループは親に従います)
+        #region IBasicChildControl (時間とループは親の MyStage の値に従います)
         public BasicChildControlBase Parent { get; set; }
         public PlayStage MyStage { get; set; }
 
@@ -456,7 +456,7 @@ namespace Quarovan.WPFLib.Effect
 
         public virtual long AnimationDuration
         {
-            get { return Parent.AnimationDuration; }
+            get { return Parent.AnimationDurationByStage(MyStage); }
         }
 
         public long AnimationTime
@@ -470,9 +470,9 @@ namespace Quarovan.WPFLib.Effect
             set { Parent.AnimationDirty = value; }
         }
 
-        public AnimationLoopType ActiveAnimationLoop { get { return Parent.ActiveAnimationLoop; } }
-        public int ActiveAnimationLoopCount { get { return Parent.ActiveAnimationLoopCount; } }
-        public long ActiveAnimationLoopTime { get { return Parent.ActiveAnimationLoopTime; } }
+        public AnimationLoopType ActiveAnimationLoop { get { return Parent.ActiveAnimationLoopByStage(MyStage); } }
+        public int ActiveAnimationLoopCount { get { return Parent.ActiveAnimationLoopCountByStage(MyStage); } }
+        public long ActiveAnimationLoopTime { get { return Parent.ActiveAnimationLoopTimeByStage(MyStage); } }
         public long AnimationTimeByStage(PlayStage stage) { return Parent.AnimationTimeByStage(stage); }
         public long AnimationDurationByStage(PlayStage stage) { return Parent.AnimationDurationByStage(stage); }
         public AnimationLoopType ActiveAnimationLoopByStage(PlayStage stage) { return Parent.ActiveAnimationLoopByStage(stage); }

@@ -119,10 +119,10 @@ namespace Quarovan.WPFLib.Resources {
     public bool AnimationDirty { get { return Parent.AnimationDirty; } set { Parent.AnimationDirty = value; } }
     public long Duration { get { return Parent.Duration; } }
     public long AnimationTime { get { return CurrentTime; } }
-    public long AnimationDuration { get { return Parent.AnimationDuration; } }
-    public AnimationLoopType ActiveAnimationLoop { get { return Parent.ActiveAnimationLoop; } }
-    public int ActiveAnimationLoopCount { get { return Parent.ActiveAnimationLoopCount; } }
-    public long ActiveAnimationLoopTime { get { return Parent.ActiveAnimationLoopTime; } }
+    public long AnimationDuration { get { return Parent.AnimationDurationByStage(MyStage); } }
+    public AnimationLoopType ActiveAnimationLoop { get { return Parent.ActiveAnimationLoopByStage(MyStage); } }
+    public int ActiveAnimationLoopCount { get { return Parent.ActiveAnimationLoopCountByStage(MyStage); } }
+    public long ActiveAnimationLoopTime { get { return Parent.ActiveAnimationLoopTimeByStage(MyStage); } }
     public long AnimationTimeByStage(PlayStage stage) { return Parent.AnimationTimeByStage(stage); }
     public long AnimationDurationByStage(PlayStage stage) { return Parent.AnimationDurationByStage(stage); }
     public AnimationLoopType ActiveAnimationLoopByStage(PlayStage stage) { return Parent.ActiveAnimationLoopByStage(stage); }

@@ -84,19 +84,6 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
         }
 
         /// <summary>
-        /// 描画に影響するプロパティが変われば、キャッシュを捨てて再描画を求めます
-        /// </summary>
-        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
-        {
-            base.OnPropertyChanged(e);
-            var metadata = e.Property.GetMetadata(this) as FrameworkPropertyMetadata;
-            if (metadata != null && metadata.AffectsRender)
-            {
-                DoUpdateCache();
-            }
-        }
-
-        /// <summary>
         /// 自分と親のキャッシュを捨てて、再描画を求めます
         /// </summary>
         protected void DoUpdateCache()
@@ -323,14 +310,14 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
         }
 
         /// <summary>
-        /// エフェクトの時刻をこのコントロールのアニメーション時刻に合わせてから結果を求めます
+        /// エフェクトの時刻をそのエフェクトのステージのアニメーション時刻に合わせてから結果を求めます
         /// </summary>
         private ShaderResult CalcShaderResult(IPixelShader shader)
         {
             EffectBase effect = shader as EffectBase;
             if (effect != null)
             {
-                effect.CurrentTime = AnimationTime;
+                effect.CurrentTime = AnimationTimeByStage(effect.MyStage);
             }
             return shader.CalcShaderResult();
         }
@@ -395,7 +382,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                 {
                     continue;
                 }
-                Thickness t = shader.ExpandRect(szSrc, sh, sv, AnimationTime);
+                Thickness t = shader.ExpandRect(szSrc, sh, sv, AnimationTimeByStage(shader.MyStage));
                 ret.Left += t.Left;
                 ret.Top += t.Top;
                 ret.Right += t.Right;
@@ -418,11 +405,6 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
         protected DesignTexture DoPixelShader(DesignTexture dest, DesignTexture src, Rect rcSrc, Rect rcDest, DesignMatrix4x4 matrix, bool cansrcdispose, bool alphablend, DesignMatrix4x4 maskarea)
         {
             return DoPixelShader(PixelShaders, dest, src, rcSrc, rcDest, matrix, 1.0, 1.0, cansrcdispose, alphablend, maskarea);
-        }
-
-        protected DesignTexture DoPixelShader(DesignTexture dest, DesignTexture src, Rect rcSrc, Rect rcDest, DesignMatrix4x4 matrix, double scalehorz, double scalevert, bool cansrcdispose, bool alphablend, DesignMatrix4x4 maskarea)
-        {
-            return DoPixelShader(PixelShaders, dest, src, rcSrc, rcDest, matrix, scalehorz, scalevert, cansrcdispose, alphablend, maskarea);
         }
 
         protected void DoPixelShader(IList<IPixelShader> effects, CD2DRenderTarget rendertarget, DesignTexture src, Rect rcSrc, Rect rcDest, DesignMatrix4x4 matrix)
@@ -499,7 +481,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                     effect.MaskArea = maskarea;
                 }
                 DesignTexture result = actives[i].DoRender(current, last ? dest : null, rect, last ? poly : normal,
-                    szInter, AnimationTime, candispose, last ? szDest : szInter);
+                    szInter, AnimationTimeByStage(actives[i].MyStage), candispose, last ? szDest : szInter);
                 if (current != src && current != result)
                 {
                     current.Dispose();
