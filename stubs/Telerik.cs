@@ -1,7 +1,9 @@
 // Stand-in for Telerik RadControls for WPF (Telerik.Windows.Controls): only what this project uses, each on the plain WPF control.
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Markup;
 
 [assembly: XmlnsDefinition("http://schemas.telerik.com/2008/xaml/presentation", "Telerik.Windows.Controls")]
@@ -70,10 +72,11 @@ namespace Telerik.Windows.Controls
     {
     }
 
-    public class RadNumericUpDown : Control
+    /// <summary>数の入力欄: Value を表示し、Enter かフォーカスを離れたときに打ち込んだ数を Value にする</summary>
+    public class RadNumericUpDown : TextBox
     {
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(double?), typeof(RadNumericUpDown),
-            new PropertyMetadata((d, e) => ((RadNumericUpDown)d).ValueChanged?.Invoke(d, new RadRangeBaseValueChangedEventArgs())));
+            new PropertyMetadata((d, e) => ((RadNumericUpDown)d).OnValueChanged()));
 
         public double? Value
         {
@@ -82,6 +85,32 @@ namespace Telerik.Windows.Controls
         }
 
         public event EventHandler<RadRangeBaseValueChangedEventArgs> ValueChanged;
+
+        private void OnValueChanged()
+        {
+            Text = Value?.ToString(CultureInfo.CurrentCulture);
+            ValueChanged?.Invoke(this, new RadRangeBaseValueChangedEventArgs());
+        }
+
+        /// <summary>数でない文字は Value を変えず、Value を表示し直す</summary>
+        private void Commit()
+        {
+            double value;
+            if (double.TryParse(Text, NumberStyles.Float, CultureInfo.CurrentCulture, out value)) Value = value;
+            Text = Value?.ToString(CultureInfo.CurrentCulture);
+        }
+
+        protected override void OnLostKeyboardFocus(KeyboardFocusChangedEventArgs e)
+        {
+            base.OnLostKeyboardFocus(e);
+            Commit();
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            if (e.Key == Key.Enter) Commit();
+            base.OnKeyDown(e);
+        }
     }
 
     public class RadBusyIndicator : ContentControl

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Threading;
 
 namespace Quarovan.WPFLibCore
@@ -88,10 +89,16 @@ namespace Quarovan.WPFLibCore
     #region CAudioContext
     public class CAudioContext : IDisposable
     {
-        private readonly IntPtr m_block = NativeHandles.Add(null);
+        private readonly IntPtr m_block;
 
+        /// <summary>
+        /// A file that does not exist is refused as the engine refuses it; any other file is taken.
+        /// </summary>
         public CAudioContext(Uri source, long startpos, long begin, long duration, bool loop)
         {
+            if (!source.IsAbsoluteUri || !File.Exists(source.LocalPath))
+                throw new CoreResourceException(CoreErrorCode.RESOURCE_ERROR, 0, source.OriginalString, CoreErrorCode.RESOURCE_ERROR.ToString(), GetType().FullName, 0);
+            m_block = NativeHandles.Add(null);
             Source = source;
             Duration = duration;
         }
