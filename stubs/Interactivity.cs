@@ -28,11 +28,8 @@ namespace System.Windows.Interactivity
     {
         public List<TriggerAction> Actions { get; } = new List<TriggerAction>();
 
-        public DependencyObject AssociatedObject { get; private set; }
-
         internal void Attach(DependencyObject obj)
         {
-            AssociatedObject = obj;
             Actions.ForEach(a => a.Attach(obj));
         }
 
@@ -45,7 +42,7 @@ namespace System.Windows.Interactivity
     }
 
     /// <summary>SourceObject の GetEventName() という名前のイベントで Actions を起動するトリガー</summary>
-    public class EventTrigger : TriggerBase
+    public abstract class EventTrigger : TriggerBase
     {
         public static readonly DependencyProperty SourceObjectProperty = DependencyProperty.Register("SourceObject", typeof(object), typeof(EventTrigger),
             new PropertyMetadata((d, e) => { ((EventTrigger)d).Hook(e.OldValue, false); ((EventTrigger)d).Hook(e.NewValue, true); }));
@@ -56,9 +53,7 @@ namespace System.Windows.Interactivity
             set { SetValue(SourceObjectProperty, value); }
         }
 
-        public string EventName { get; set; }
-
-        protected virtual string GetEventName() => EventName;
+        protected abstract string GetEventName();
 
         private void Hook(object source, bool add)
         {

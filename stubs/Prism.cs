@@ -45,7 +45,6 @@ namespace Microsoft.Practices.Prism.Interactivity.InteractionRequest
     public class Notification
     {
         public object Content { get; set; }
-        public string Title { get; set; }
     }
 
     public class Confirmation : Notification

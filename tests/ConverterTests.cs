@@ -39,9 +39,9 @@ namespace Tests
             {
                 Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
                 var arr = new DoubleArrayConverter();
-                var text = (string)arr.ConvertBack(new[] { 1.5, 2.0 }, typeof(string), null, null);
+                var text = (string)arr.ConvertBack(new[] { 1.5, 2.0 }, typeof(string), null, CultureInfo.InvariantCulture);
                 Assert.Equal("1.5,2", text);
-                Assert.Equal(new[] { 1.5, 2.0 }, (double[])arr.Convert(text, typeof(object), null, null));
+                Assert.Equal(new[] { 1.5, 2.0 }, (double[])arr.Convert(text, typeof(object), null, CultureInfo.InvariantCulture));
             }
             finally
             {

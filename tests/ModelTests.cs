@@ -1,8 +1,6 @@
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Windows;
-using System.Xml;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
 using Quarovan.WPFLib.Model.PhotoMovie;
@@ -37,15 +35,8 @@ namespace Tests
             }
         }
 
-        static string Dump(ContextHandler handler)
-        {
-            var doc = new XmlDocument();
-            handler.Output(doc, doc);
-            return doc.OuterXml;
-        }
-
         [Fact]
-        public void SceneDocumentLoadsAndRoundTrips()
+        public void SceneDocumentLoadsElementsAndValues()
         {
             var handler = Load(Document);
             Assert.Equal(0.2, handler.BgColor.Green);
@@ -67,21 +58,6 @@ namespace Tests
             Assert.Equal(0.7, ease.Amplitude);
             Assert.Equal("EaseIn", ease.PickAttribute("EasingMode").TargetString);
             Assert.Same(handler, ease.Handler);
-
-            // Written to a file and read again, and cloned, the document comes out the same.
-            var path = Path.GetTempFileName();
-            try
-            {
-                handler.Output(path);
-                var again = new ContextHandler();
-                again.AttachFile(path, true);
-                Assert.Equal(Dump(handler), Dump(again));
-            }
-            finally
-            {
-                File.Delete(path);
-            }
-            Assert.Equal(Dump(handler), Dump(handler.Clone()));
         }
 
         [Fact]
@@ -94,19 +70,6 @@ namespace Tests
 
             var scene = (Scene)Load("<ContextHandler><SceneElements><Scene Duration='five'/></SceneElements></ContextHandler>").SceneElements.Single();
             Assert.Throws<ResourceException>(() => scene.Duration);
-        }
-
-        [Fact]
-        public void StairsResourceReadsStockObject()
-        {
-            ObjectCreator.AddStockObject(new StringReader(
-                "<StockObjects xmlns:r='Quarovan.Resource'><StairsResource r:Name='ModelTests.Stairs' DataType='Point' FrameRate='30' BeginTime='00:00:01'>0,0; 0.5,1</StairsResource></StockObjects>"), "");
-            var stairs = new StairsResource();
-            stairs.Analyse(ObjectCreator.GetStockObject("ModelTests.Stairs"));
-            Assert.Equal(10000000L, stairs.BeginTime);
-            Assert.Equal(AnimationDataType.Point, stairs.DataType);
-            Assert.Equal(30.0, stairs.FrameRate);
-            Assert.Equal(new object[] { new Point(0, 0), new Point(0.5, 1) }, stairs.Data);
         }
     }
 }

@@ -122,8 +122,7 @@ namespace Quarovan.WPFLib.Common
             {
                 return Default;
             }
-            // Read the same way as RefferenceTimeParameter.ConvertTime; bad text throws.
-            return TimeSpan.Parse(value as string, CultureInfo.InvariantCulture).Ticks;
+            return RefferenceTimeParameter.ConvertTime(value as string);
         }
         #endregion
     }
@@ -158,7 +157,7 @@ namespace Quarovan.WPFLib.Common
             {
                 return new AnimationTimeParameter(double.Parse(text, CultureInfo.InvariantCulture));
             }
-            return new AnimationTimeParameter(TimeSpan.Parse(text, CultureInfo.InvariantCulture).Ticks);
+            return new AnimationTimeParameter(RefferenceTimeParameter.ConvertTime(text));
         }
         #endregion
     }

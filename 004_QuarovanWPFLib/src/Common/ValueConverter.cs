@@ -290,13 +290,11 @@ namespace Quarovan.WPFLib.Common
             }
 
             // Items are joined with "," and no spaces, so {1.5, 2} becomes "1.5,2". ToString uses
-            // the culture argument, as Convert does; a null culture means the invariant one on both
-            // sides, so the current culture's decimal comma never gets into the text.
-            culture = culture ?? CultureInfo.InvariantCulture;
-            string result = list[0].ToString("R", culture);
+            // the culture argument, as Convert does.
+            string result = list[0].ToString(culture);
             for (int i = 1; i < list.Length; ++i)
             {
-                result += "," + list[i].ToString("R", culture);
+                result += "," + list[i].ToString(culture);
             }
 
             return result;
@@ -326,7 +324,7 @@ namespace Quarovan.WPFLib.Common
                 var converted = new double[list.Length];
                 for (int i = 0; i < list.Length; ++i)
                 {
-                    converted[i] = double.Parse(list[i], culture ?? CultureInfo.InvariantCulture);
+                    converted[i] = double.Parse(list[i], culture);
                 }
                 return converted;
             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
-using System.Reflection;
 using System.Windows;
 using System.Windows.Data;
 using Quarovan.WPFLib.Behavior;
@@ -517,12 +516,7 @@ namespace Quarovan.WPFLib.Control
         /// </summary>
         public virtual object ActualValueGetter(string propname)
         {
-            PropertyInfo pi = GetType().GetProperty(propname);
-            if (pi == null)
-            {
-                return null;
-            }
-            return pi.GetValue(this, null);
+            return ViewModelHelper.GetPropValue(this, propname);
         }
 
         public virtual object GetControl(string name)

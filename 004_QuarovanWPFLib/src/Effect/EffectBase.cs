@@ -486,8 +486,7 @@ namespace Quarovan.WPFLib.Effect
 
         public object ActualValueGetter(string prop)
         {
-            System.Reflection.PropertyInfo pi = GetType().GetProperty(prop);
-            return pi == null ? null : pi.GetValue(this, null);
+            return Quarovan.WPFLib.ViewModels.ViewModelHelper.GetPropValue(this, prop);
         }
 
         public object GetControl(string name)

@@ -7,8 +7,8 @@ using Quarovan.WPFLib.Common;
 namespace Quarovan.WPFLibCore
 {
     /// <summary>
-    /// Static facade over the native engine exports; every member forwards to DLL and keeps no
-    /// state of its own.
+    /// Static facade over the native engine exports; the members forward to DLL, except
+    /// CalcD3DSquarePoly, which is managed, and none keeps state of its own.
     /// </summary>
     public static partial class CD3D10Wrapper
     {
@@ -93,7 +93,7 @@ namespace Quarovan.WPFLibCore
         }
 
         /// <summary>
-        /// rc の四隅を dest に入れ、matrix で変換する。
+        /// Puts the four corners of rc into dest and transforms them by matrix.
         /// </summary>
         public static void CalcD3DSquarePoly(Rect rc, CD3DSquarePoly dest, DesignMatrix4x4 matrix)
         {

@@ -2,7 +2,7 @@ namespace Quarovan.WPFLibCore
 {
     #region D3DTextureType
     /// <summary>
-    /// テクスチャの用途。呼び出し側ごとに名前が異なるので、使われている名前をすべて持つ。
+    /// How a texture is used. Callers spell the same use differently, so every name in use is here.
     /// </summary>
     public enum D3DTextureType
     {
@@ -34,7 +34,7 @@ namespace Quarovan.WPFLibCore
 
     #region D3DTextureBits
     /// <summary>
-    /// テクスチャの画素形式。UNorm8 と Bgra8Unorm は同じ 8bit BGRA 形式の別表記。
+    /// Pixel format of a texture. UNorm8 and Bgra8Unorm are two names of the same 8-bit BGRA format.
     /// </summary>
     public enum D3DTextureBits
     {
@@ -45,7 +45,7 @@ namespace Quarovan.WPFLibCore
 
     #region MovieFormat
     /// <summary>
-    /// 出力動画フォーマット。同じフォーマットの別表記は同じ値を持つ。
+    /// Output movie format. Two names of one format share a value.
     /// </summary>
     public enum MovieFormat
     {
@@ -77,15 +77,12 @@ namespace Quarovan.WPFLibCore
 
     #region SinkRollImage
     /// <summary>
-    /// 出力時の画像回転。None と NONE は同じ値。
+    /// Rotation of the output image. None and NONE are the same value.
     /// </summary>
     public enum SinkRollImage
     {
         None = 0,
         NONE = None,
-        Rotate90,
-        Rotate180,
-        Rotate270,
     }
     #endregion
 

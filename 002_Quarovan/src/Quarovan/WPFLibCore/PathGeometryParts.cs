@@ -4,8 +4,8 @@ namespace Quarovan.WPFLibCore.View
 {
     #region PathGeometryParts
     /// <summary>
-    /// パスデータの一部品。CD2DPathGeometry.CreateGeometry に順に渡される。
-    /// Relative が true なら座標は直前の点からの相対値。
+    /// One part of path data, handed in order to CD2DPathGeometry.CreateGeometry.
+    /// With Relative true the coordinates are relative to the previous point.
     /// </summary>
     public abstract class PathGeometryParts
     {
@@ -59,7 +59,7 @@ namespace Quarovan.WPFLibCore.View
     }
 
     /// <summary>
-    /// 3次ベジエ。制御点1, 制御点2, 終点の順。
+    /// Cubic Bezier: control point 1, control point 2, end point.
     /// </summary>
     public class CBezierGeometry : PathGeometryParts
     {
@@ -79,7 +79,7 @@ namespace Quarovan.WPFLibCore.View
     }
 
     /// <summary>
-    /// 2次ベジエ。制御点, 終点の順。
+    /// Quadratic Bezier: control point, end point.
     /// </summary>
     public class QBezierGeometry : PathGeometryParts
     {

@@ -232,8 +232,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                 return null;
             }
             CD3DSquarePoly poly = new CD3DSquarePoly();
-            PolyCalculator.SetPolyRect(poly, new Rect(0, 0, RenderWidth, RenderHeight));
-            PolyCalculator.Mul(poly, RenderMatrix);
+            CD3D10Wrapper.CalcD3DSquarePoly(new Rect(0, 0, RenderWidth, RenderHeight), poly, RenderMatrix);
             return poly.IsInPoly(pt) ? this : null;
         }
 
@@ -290,8 +289,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             }
             Rect unit = new Rect(0, 0, 1, 1);
             CD3DSquarePoly poly = new CD3DSquarePoly();
-            PolyCalculator.SetPolyRect(poly, unit);
-            PolyCalculator.Mul(poly, matrix);
+            CD3D10Wrapper.CalcD3DSquarePoly(unit, poly, matrix);
             rendertarget.FlushRenderTarget();
             using (DesignTexture dest = new DesignTexture())
             {
@@ -432,8 +430,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
         protected DesignTexture DoPixelShader(IList<IPixelShader> effects, DesignTexture dest, DesignTexture src, Rect rcSrc, Rect rcDest, DesignMatrix4x4 matrix, double scalehorz, double scalevert, bool cansrcdispose, bool alphablend, DesignMatrix4x4 maskarea)
         {
             CD3DSquarePoly poly = new CD3DSquarePoly();
-            PolyCalculator.SetPolyRect(poly, rcDest);
-            PolyCalculator.Mul(poly, matrix);
+            CD3D10Wrapper.CalcD3DSquarePoly(rcDest, poly, matrix);
 
             List<IPixelShader> actives = new List<IPixelShader>();
             foreach (var shader in effects)
