@@ -100,7 +100,7 @@ namespace TiltShiftStudio
             {
                 // A missing file is caught ahead of the general handler so it gets its own
                 // message. Either way the app shuts down.
-                new TiltShiftStudio.AlertWindow(this.MainWindow, TiltShiftStudio.Properties.Resources.Alert_StartUpFileNotFoundException, ex.Message).ShowDialog();
+                new TiltShiftStudio.AlertWindow(this.MainWindow, string.Format(TiltShiftStudio.Properties.Resources.Alert_StartUpFileNotFoundException, ex.FileName), ex.Message).ShowDialog();
                 Current.Shutdown();
             }
             catch (Exception ex)

@@ -79,7 +79,7 @@ namespace TiltShiftStudio.ViewModels
 			new OutputResolutionInfo(OutputResolution.VGA_iPhone3G, "Apple iPhone3G (640x480)", MovieFormat.MP4),
 			new OutputResolutionInfo(OutputResolution.SVGA_iPhone4, "Apple iPhone4  (960x640)", MovieFormat.MP4), 
 			new OutputResolutionInfo(OutputResolution.VGA_iPodTouch, "Apple iPod touch (640x480)", MovieFormat.MP4), 
-			new OutputResolutionInfo(OutputResolution.SVGA_Touch4G, "Apple iPod touch 4G(640x480)", MovieFormat.MP4), 
+			new OutputResolutionInfo(OutputResolution.SVGA_Touch4G, "Apple iPod touch 4G(960x640)", MovieFormat.MP4), 
 			new OutputResolutionInfo(OutputResolution.VGA_HTCDesire, "HTC Desire (720x480)", MovieFormat.MP4), 
 			new OutputResolutionInfo(OutputResolution.VGA_GALAXY_S, "Samsung GALAXY S (800x480)", MovieFormat.MP4), 
 			new OutputResolutionInfo(OutputResolution.VGA_XPERIA_X10, "SonyEricsson XPERIA X10 (720x480)", MovieFormat.MP4), 

@@ -50,8 +50,8 @@ namespace TiltShiftStudio.Views
         }
 
         /// <summary>
-        /// Returns false when the DataContext is not a MovieSettingViewModel or a clock already
-        /// exists. new Uri throws for a null Source or a relative path.
+        /// Returns false when the DataContext is not a MovieSettingViewModel, a clock already
+        /// exists, or Source is empty or not an absolute path (no source, no clock).
         /// </summary>
         bool CreateMediaElementClock()
         {
@@ -62,7 +62,8 @@ namespace TiltShiftStudio.Views
                return false;
            }
            
-            Uri uri = new Uri(settingView.Source);
+            Uri uri;
+            Uri.TryCreate(settingView.Source, UriKind.Absolute, out uri);
             if ((PreviewMediaElement.Clock == null) && (uri != null))
             {
                 PreviewMediaElement.Clock = new MediaTimeline(uri).CreateClock();
