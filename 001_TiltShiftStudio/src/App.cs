@@ -5,7 +5,7 @@ namespace TiltShiftStudio
     public partial class App : System.Windows.Application
     {
         /// <summary>
-        /// Returns true only for Win32NT with Major of at least 6 and Minor of at least 1. verStr
+        /// Returns true only for Win32NT with Major above 6, or Major 6 with Minor of at least 1. verStr
         /// is filled before any test, so the alert can always show the detected values.
         /// </summary>
         private bool CheckOSVersion(out string verStr)
@@ -24,7 +24,7 @@ namespace TiltShiftStudio
             {
                 return false;
             }
-            else if (OSInfo.Version.Minor < 1)
+            else if (OSInfo.Version.Major == 6 && OSInfo.Version.Minor < 1)
             {
                 return false;
             }
