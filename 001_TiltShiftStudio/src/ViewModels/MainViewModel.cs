@@ -1899,7 +1899,7 @@ namespace TiltShiftStudio.ViewModels
             {
                 if (ImageVariable != null)
                 {
-                    Point pt = new Point(0, ImageVariable.BaseImageTranslate.Y);
+                    Point pt = new Point(ImageVariable.BaseImageTranslate.X, 0);
                     ImageVariable.BaseImageTranslate = pt;
                 }
             }
