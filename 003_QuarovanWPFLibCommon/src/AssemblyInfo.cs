@@ -68,7 +68,7 @@ namespace Quarovan.WPFLib.Common
                 string[] files = null;
                 if(string.IsNullOrEmpty(path))
                 {
-                    files = Directory.GetFiles(filter);
+                    files = Directory.GetFiles(Directory.GetCurrentDirectory(), filter);
                 }
                 else
                 {
