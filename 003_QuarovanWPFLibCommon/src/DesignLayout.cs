@@ -119,9 +119,9 @@ namespace Quarovan.WPFLib.Common
                 }
             }
 
-            double mul = ret.Width / szSrc.Width;
-            // The factor is ret.Width / szSrc.Width, which is at most 1 here, so after Floor it is
-            // always 1 and the source size is returned.
+            double mul = szSrc.Width / ret.Width;
+            // The factor is szSrc.Width / ret.Width, which is at least 1 here; Floor makes it a
+            // whole number so the source is divided in integer steps.
             mul = Math.Floor(mul);
             if( mul < 1 )
             {
