@@ -221,6 +221,12 @@ namespace Quarovan.WPFLib.Common
 				{
 					return;
 				}
+				if( IsSingleFont() )
+				{
+					FontCount = 1;
+					TableOffset = new Int64[] { 0 };
+					return;
+				}
 				FontCount = block1.GetUInt32();
 				if( FontCount > ( Int32.MaxValue / 4 ) )
 				{
@@ -246,8 +252,18 @@ namespace Quarovan.WPFLib.Common
 						return true;
 					}
 				}
+				else if( IsSingleFont() )
+				{
+					return true;
+				}
 
 				return false;
+			}
+			private Boolean IsSingleFont()
+			{
+				return ( Tag[0] == 0 && Tag[1] == 1 && Tag[2] == 0 && Tag[3] == 0 )
+					|| ( Tag[0] == 'O' && Tag[1] == 'T' && Tag[2] == 'T' && Tag[3] == 'O' )
+					|| ( Tag[0] == 't' && Tag[1] == 'r' && Tag[2] == 'u' && Tag[3] == 'e' );
 			}
 
 			public Byte[] Tag
@@ -463,6 +479,17 @@ namespace Quarovan.WPFLib.Common
 			public List<FeatureRecordElement> GetFeature( ScriptRecordElement script, String name )
 			{
 				List<FeatureRecordElement> list = new List<FeatureRecordElement>();
+				if( script.DefaultLangSysTable != null )
+				{
+					foreach( Int64 index in script.DefaultLangSysTable.FeatureIndices )
+					{
+						FeatureRecordElement f = GetFeature( index );
+						if( f != null && f.TagString == name )
+						{
+							list.Add( f );
+						}
+					}
+				}
 				foreach( LangRecordElement l in script.LangRecord )
 				{
 					foreach( Int64 index in l.LangSysTable.FeatureIndices )
@@ -617,6 +644,12 @@ namespace Quarovan.WPFLib.Common
 				LangSysCount = block.GetUInt16();
 
 				LangRecord = LangRecordElement.CreateElement( reader, this );
+
+				if( DefaultLangSysOffset != 0 )
+				{
+					reader.Seek( TableOffset + DefaultLangSysOffset );
+					DefaultLangSysTable = LangSysTableElement.CreateElement( reader );
+				}
 			}
 
 			public string TagString
@@ -662,6 +695,11 @@ namespace Quarovan.WPFLib.Common
 				private set;
 			}
 			public LangRecordElement[] LangRecord
+			{
+				get;
+				private set;
+			}
+			public LangSysTableElement DefaultLangSysTable
 			{
 				get;
 				private set;
@@ -1013,7 +1051,7 @@ namespace Quarovan.WPFLib.Common
 				coverageTableOffset = block1.GetUInt16();
 				if( Format == 1 )
 				{
-					DeltaValue = block1.GetUInt16();
+					DeltaValue = block1.GetInt16();
 				}
 				else if( Format == 2 )
 				{
