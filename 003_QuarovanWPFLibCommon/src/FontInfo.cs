@@ -329,7 +329,7 @@ namespace Quarovan.WPFLib.Common
         /// </summary>
         private static void CreateConvertList()
         {
-            _innerconverttable = new List<UnicodeRangeInfo>();
+            var convertlist = new List<UnicodeRangeInfo>();
 
             FontFamily ff = new FontFamily("Global User Interface");
             var currentculture = System.Globalization.CultureInfo.CurrentCulture;
@@ -341,9 +341,10 @@ namespace Quarovan.WPFLib.Common
                     targetculture = map.Language.GetSpecificCulture();
                 }
                 if (targetculture == null || targetculture.Name == currentculture.Name) {
-                    UnicodeRangeInfo.Apppend(_innerconverttable, map.Unicode, map.Target);
+                    UnicodeRangeInfo.Apppend(convertlist, map.Unicode, map.Target);
                 }
             }
+            _innerconverttable = convertlist;
         }
 
         /// <summary>
