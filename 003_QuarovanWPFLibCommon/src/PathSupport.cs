@@ -29,6 +29,7 @@ namespace Quarovan.WPFLib.Common {
                 string fullpath = GetOptionString(path, out option);
 
                 if (fullpath[0] == '?') {
+                    fullpath = fullpath.Substring(1);
                     //リソースのカレントディレクトリの取得
                     if (Path.IsPathRooted(fullpath)) return path; //AssemblyLocationからパスを取得
 
