@@ -274,6 +274,8 @@ namespace Quarovan.WPFLib.Common {
                                         if (!innernavi.MoveToNext()) break;
                                     }
                                 }
+                            } else if (!string.IsNullOrEmpty(navigator.GetAttribute(_nullprop, string.Empty))) {
+                                dispatcher.Invoke(new Action(delegate() { targettype.InvokeMember(prop.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.SetProperty, null, myobject, new object[] { null }, CultureInfo.InvariantCulture); }), DispatcherPriority.Background, null);
                             } else if (attrb.Handling != InstanceHandling.None) {
                                 object target = null;
 
@@ -377,6 +379,8 @@ namespace Quarovan.WPFLib.Common {
                                         if (!innernavi.MoveToNext()) break;
                                     }
                                 }
+                            } else if (!string.IsNullOrEmpty(navigator.GetAttribute(_nullprop, string.Empty))) {
+                                targettype.InvokeMember(prop.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.SetProperty, null, myobject, new object[] { null }, CultureInfo.InvariantCulture);
                             } else if (attrb.Handling != InstanceHandling.None) {
                                 object target;
                                 if (attrb.Handling == InstanceHandling.StoredCreateObject) {
