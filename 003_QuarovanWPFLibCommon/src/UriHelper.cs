@@ -90,6 +90,10 @@ namespace Quarovan.WPFLib.Common
                 response = request.GetResponse();
                 return true;
             }
+            catch (WebException e)
+            {
+                response = e.Response;
+            }
             catch
             {
                 // nothing.
@@ -179,7 +183,7 @@ namespace Quarovan.WPFLib.Common
         public static bool ExistsDirectory(System.Uri uri, bool force)
         {
             // for file.
-            if (!uri.IsAbsoluteUri)
+            if (!uri.IsAbsoluteUri && !IsEmpty(uri))
             {
                 // make absolute.
                 uri = CreateUri(Path.GetFullPath(uri.OriginalString));
@@ -212,6 +216,7 @@ namespace Quarovan.WPFLib.Common
             // 存在しているものとみなす
             catch (WebException e)
             {
+                response = e.Response;
                 // [リモートサーバー(?)分かりません...]
                 if (e.Status == WebExceptionStatus.ProtocolError)
                 {
@@ -265,9 +270,9 @@ namespace Quarovan.WPFLib.Common
             // for file
             if (uri.IsFile || uri.IsUnc)
             {
-                // This combines with the original path string, not uri.LocalPath. Path.Combine
+                // This combines with uri.LocalPath, not the original path string. Path.Combine
                 // returns append alone if append is rooted.
-                return Path.GetFullPath(Path.Combine(path, append));
+                return Path.GetFullPath(Path.Combine(uri.LocalPath, append));
             }
             var result = new Uri(uri, append);
             return result.AbsoluteUri;
@@ -292,7 +297,7 @@ namespace Quarovan.WPFLib.Common
             // for file
             if (uri.IsFile || uri.IsUnc)
             {
-                return Path.GetFullPath(Path.Combine(path, append));
+                return Path.GetFullPath(Path.Combine(uri.LocalPath, append));
             }
             // 最後に / 対策
             if (!string.IsNullOrEmpty(append)
