@@ -17,8 +17,7 @@ namespace Quarovan.WPFLib.AppHandler
 	{
         /// <summary>
         /// Returns true when the file is absent, or when it can be created over. When it exists,
-        /// File.Create truncates it to zero length, so the old content is lost even though nothing
-        /// is written.
+        /// it is opened for writing without truncation, so the old content is kept.
         /// </summary>
         public static bool CanOverwrite(string path)
         {
@@ -27,7 +26,7 @@ namespace Quarovan.WPFLib.AppHandler
             {
                 if (false == File.Exists(path))
                     return true;
-                fs = File.Create(path, 256, FileOptions.Asynchronous);
+                fs = new FileStream(path, FileMode.Open, FileAccess.Write, FileShare.None, 256, FileOptions.Asynchronous);
                 return true;
             }
             catch(Exception e)
