@@ -60,9 +60,9 @@ namespace Quarovan.WPFLib.AppHandler
                 return Default;
             }
 
-            // Parsing is case-sensitive, and an unknown or empty name throws instead of falling
-            // back to the default.
-            return Enum.Parse(typeof(MovieFormat), str);
+            // An unknown or empty name falls back to the default.
+            MovieFormat result;
+            return Enum.TryParse(str, out result) ? result : Default;
         }
     }
 }
