@@ -218,8 +218,18 @@ namespace Quarovan.WPFLib.Audio
 				_buffersize = _audiowrapper.GetBufferSize();
 			}
 			_audiowrapper.SetupSampling();
-			// Blocks are fetched by index from 0 to count-1 and added after any blocks already in
-			// the list.
+			// Only one sampling thread may exist at a time. Pause and Stop set the field back to
+			// null.
+			if (_samplingthread != null)
+			{
+				throw new BasicException(BasicErrorCode.SamplingThreadAccess, "Alive _samplingthread", GetType());
+			}
+			// Old blocks are released, then blocks are fetched by index from 0 to count-1.
+			foreach (CAudioContextBlock block in _audiocontextblock)
+			{
+				block.Dispose();
+			}
+			_audiocontextblock.Clear();
 			int _cnt = _audiowrapper.GetContextCount();
 			for (int i = 0; i < _cnt; ++i)
 			{
@@ -228,12 +238,6 @@ namespace Quarovan.WPFLib.Audio
 			// Callbacks are wired before the thread starts, so the first DoCallBack already
 			// reaches its context.
 			SetAnimateHanlder();
-			// Only one sampling thread may exist at a time. Pause and Stop set the field back to
-			// null.
-			if (_samplingthread != null)
-			{
-				throw new BasicException(BasicErrorCode.SamplingThreadAccess, "Alive _samplingthread", GetType());
-			}
 			_samplingthread = new Thread(new ThreadStart(ThreadProc));
 			_samplingthread.Start();
 		}
@@ -252,6 +256,10 @@ namespace Quarovan.WPFLib.Audio
 				_buffersize = _audiowrapper.GetBufferSize();
 			}
 			int _cnt = _audiowrapper.GetContextCount();
+			if (_samplingthread != null)
+			{
+				throw new BasicException(BasicErrorCode.SamplingThreadAccess, "Alive _samplingthread", GetType());
+			}
 			// Old blocks are released and fetched again, so the block list matches the contexts as
 			// they are now.
 			foreach (CAudioContextBlock block in _audiocontextblock)
@@ -264,10 +272,6 @@ namespace Quarovan.WPFLib.Audio
 				_audiocontextblock.Add(_audiowrapper.GetContextBlock(i));
 			}
 			SetAnimateHanlder();
-			if (_samplingthread != null)
-			{
-				throw new BasicException(BasicErrorCode.SamplingThreadAccess, "Alive _samplingthread", GetType());
-			}
 			// The thread starts before the wrapper plays, so it is already waiting when the first
 			// sampling event arrives.
 			_samplingthread = new Thread(new ThreadStart(ThreadProc));
@@ -287,7 +291,10 @@ namespace Quarovan.WPFLib.Audio
 			if ((_samplingthread != null) && (_quitevent != null))
 			{
 				_quitevent.Set();
-				_samplingthread.Join(2000);
+				if (_samplingthread.Join(2000))
+				{
+					_quitevent.Reset();
+				}
 				//Pause内部で二重に呼ばれているため。
 				_audiowrapper.WaitEvent(0);
 				// Clearing the field allows the next Play or SetUpSampling to start a new thread.
@@ -309,7 +316,10 @@ namespace Quarovan.WPFLib.Audio
 			if ((_samplingthread != null) && (_quitevent != null))
 			{
 				_quitevent.Set();
-				_samplingthread.Join(2000);
+				if (_samplingthread.Join(2000))
+				{
+					_quitevent.Reset();
+				}
 				//Stop内部で二重に呼ばれているため。
 				_audiowrapper.WaitEvent(0);
 				_samplingthread = null;
