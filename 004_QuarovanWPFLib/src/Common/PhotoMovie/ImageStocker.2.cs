@@ -121,12 +121,17 @@ namespace Quarovan.WPFLib.Common.PhotoMovie
         {
             if (disposing)
             {
-                // Only the reducible entries are disposed here.
+                // Both the reducible and the real-size entries are disposed here.
                 foreach (KeyValuePair<String, ImageStockTip> p in MyHash)
                 {
                     p.Value.Dispose();
                 }
                 MyHash.Clear();
+                foreach (KeyValuePair<String, ImageStockTip> p in MyRealSizeHash)
+                {
+                    p.Value.Dispose();
+                }
+                MyRealSizeHash.Clear();
             }
         }
 
@@ -385,6 +390,11 @@ namespace Quarovan.WPFLib.Common.PhotoMovie
                     p.Value.Dispose();
                 }
                 MyHash.Clear();
+                foreach (KeyValuePair<String, ImageStockTip> p in MyRealSizeHash)
+                {
+                    p.Value.Dispose();
+                }
+                MyRealSizeHash.Clear();
             }
         }
 
