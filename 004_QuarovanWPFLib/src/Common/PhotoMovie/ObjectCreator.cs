@@ -325,8 +325,7 @@ namespace Quarovan.WPFLib.Common.PhotoMovie
 		public static ChildControlBase CreateControl(string name)
 		{
 			// The first step uses the ChildControlBase namespace; the second step filters by
-			// ResourceBase, so a control found only there must also pass that filter before the
-			// cast.
+			// ChildControlBase, so a control found only there matches the type of the cast.
 			Type mytype = Type.GetType(typeof(ChildControlBase).Namespace + "." + name);
 			if (mytype != null)
 			{
@@ -334,7 +333,7 @@ namespace Quarovan.WPFLib.Common.PhotoMovie
 				if (temp != null)
 					return temp;
 			}
-			mytype = GetTypeAssembly(name, CreateType.Action, typeof(ResourceBase));
+			mytype = GetTypeAssembly(name, CreateType.Action, typeof(ChildControlBase));
 			if (mytype == null)
 				throw new PhotoMovieException(ErrorCode.FailedToCreateObject, "Not Found Type :" + name, typeof(ObjectCreator));
 			ChildControlBase target = Activator.CreateInstance(mytype) as ChildControlBase;
