@@ -63,7 +63,7 @@ namespace Quarovan.WPFLib.Control
         {
             // The finalizer path does nothing, because both tables hold only managed objects.
             // Controllers are cleared first, then owned actions are detached from whichever
-            // handler holds them and disposed.
+            // other handler holds them and disposed.
             if (disposing)
             {
                 if (_animationdatahash != null)
@@ -87,7 +87,7 @@ namespace Quarovan.WPFLib.Control
                         AnimationAction action = entry.Value as AnimationAction;
                         if (action != null)
                         {
-                            if (action.TargetHandler != null)
+                            if (action.TargetHandler != null && !object.ReferenceEquals(action.TargetHandler, this))
                             {
                                 action.TargetHandler.RemoveAnimation(action.TargetAttachedName, action);
                             }
@@ -169,6 +169,11 @@ namespace Quarovan.WPFLib.Control
         
         public void RemoveAnimation(string name, AnimationAction remove)
         {
+            if (_animationdatahash == null)
+            {
+                remove.TargetHandler = null;
+                return;
+            }
             AnimationControler controler = _animationdatahash[name] as AnimationControler;
             if (controler == null)
             {
