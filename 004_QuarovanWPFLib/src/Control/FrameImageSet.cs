@@ -201,8 +201,8 @@ namespace Quarovan.WPFLib.Control
             if (height <= 0) {
                 return true;
             }
-            height = height / CellHeight[(int)FramePos.TopLeft] *
-                      (CellHeight[(int)FramePos.TopLeft] / CellWidth[(int)FramePos.TopLeft]) *
+            height = height / CellWidth[(int)FramePos.TopLeft] *
+                      (CellWidth[(int)FramePos.TopLeft] / CellHeight[(int)FramePos.TopLeft]) *
                       hheight / aspect;
 
             return (height <= sz.Width);
@@ -344,8 +344,8 @@ namespace Quarovan.WPFLib.Control
 
                 rc2.X -= leftofs;
                 rc2.Width += leftofs + rightofs;
-                ofs.Left = leftofs;
-                ofs.Right = rightofs;
+                ofs.Left = leftofs / rc2.Width;
+                ofs.Right = rightofs / rc2.Width;
             }
             // 必要な比率を算出する
 
@@ -730,7 +730,7 @@ namespace Quarovan.WPFLib.Control
 
             width = width / CellHeight[(int)FramePos.TopLeft] *
                       (CellHeight[(int)FramePos.TopLeft] / CellWidth[(int)FramePos.TopLeft]) *
-                      wwidth * aspect;
+                      wwidth;
 
             return (width <= sz.Height);
         }
@@ -746,7 +746,7 @@ namespace Quarovan.WPFLib.Control
 
             height = height / CellWidth[(int)FramePos.TopLeft] *
                       (CellWidth[(int)FramePos.TopLeft] / CellHeight[(int)FramePos.TopLeft]) *
-                      hheight / aspect;
+                      hheight;
 
             return (height <= sz.Width);
         }
@@ -860,6 +860,7 @@ namespace Quarovan.WPFLib.Control
             // Release frees the previous textures and gives FrameImage five fresh empty slots
             // before anything can throw.
             Release();
+            _myframetype = FrameRenderType.Normal;
             if (string.IsNullOrEmpty(param.Source)) {
                 throw new ResourceException(BasicErrorCode.VideoSourceWrong, "FrameImage Source is StringEmpty", GetType());
             }
@@ -948,9 +949,9 @@ namespace Quarovan.WPFLib.Control
                         }
                         break;
                     case (int)EdgePos.Right:
-                        if (cw > 0 && CellHeight[(int)FramePos.TopLeft] > 0) {
+                        if (cw > 0 && CellHeight[(int)FramePos.Top] > 0) {
                             work = new DesignTexture();
-                            work.CreateTexture(D3DTextureType.RenderTarget, cw, (int)CellHeight[(int)FramePos.TopLeft]);
+                            work.CreateTexture(D3DTextureType.RenderTarget, cw, (int)CellHeight[(int)FramePos.Top]);
                             pix.TextureCopy(tex, work, SourceSplit[(int)FramePos.Right], sqpoly);
                         }
                         break;
