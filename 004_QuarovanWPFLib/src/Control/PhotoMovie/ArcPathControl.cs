@@ -134,14 +134,14 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             double dx = ep.X - bp.X;
             double dy = ep.Y - bp.Y;
             param.Length = Math.Sqrt(dx * dx + dy * dy);
-            // Vertical and horizontal chords are handled first, so dx / dy is only computed when
-            // dy is nonzero.
+            // Vertical and horizontal chords are handled first; other chords take their angle from
+            // Atan2 so it agrees with the axis cases.
             if (dx == 0)
                 param.Degree = (dy < 0) ? 270 : 90;
             else if (dy == 0)
                 param.Degree = (dx < 0) ? 180 : 0;
             else
-                param.Degree = -Math.Atan(dx / dy) * 180 / Math.PI;
+                param.Degree = Math.Atan2(dy, dx) * 180 / Math.PI;
 
             return param;
         }
