@@ -873,7 +873,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
 				ImageStocker.ForceRelease();
 			}finally{
 				if(create!=null)create.Dispose();
-				if(audio!=null)audio.Dispose();
+				if(audio!=null){audio.Dispose();ReCreateAudioPlayer(TriggerTime);}
 			}
 
 			foreach(AudioContext ct in AudioContexts)
@@ -1020,12 +1020,12 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
 			        GetType());
 			}
 			AudioPlay.Stop();
+			AudioPlay.RemoveAll();
 			if(AudioContexts.Count == 0)
 			{
 				TriggerTime = triggertime;
 				return;
 			}
-			AudioPlay.RemoveAll();
 			foreach(AudioContext ct in AudioContexts)
 			{
 				CAudioContext context = AudioPlay.AddContext(
@@ -1172,7 +1172,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
 			            {
 			                throw new PhotoMovieException(
 			                    BasicErrorCode.InvalidCast,
-			                    "Target Object is not AudioContext :" + _audiocontexthash[removeelement.HashKey].GetType().FullName,
+			                    "Target Object is not AudioContext :" + (_audiocontexthash[removeelement.HashKey] == null ? "null" : _audiocontexthash[removeelement.HashKey].GetType().FullName),
 			                    GetType());
 			            }
 			            _audiocontexthash.Remove(removeelement.HashKey);
