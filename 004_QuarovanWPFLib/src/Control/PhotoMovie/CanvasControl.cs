@@ -882,6 +882,11 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
 
                 try
                 {
+                    if (_childelementhash.ContainsKey(item.HashKey))
+                    {
+                        throw new PhotoMovieException(BasicErrorCode.InvalidParam, "ChildElementItems::item", GetType());
+                    }
+
                     if (workhash[item.HashKey] != null)
                     {
                         ChildControlBase newchildcontrol = workhash[item.HashKey] as ChildControlBase;
@@ -890,8 +895,8 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                             newchildcontrol.Parent = this;
                             SetParentCanvas(newchildcontrol, this);
                             Children.Add(newchildcontrol);
-                            // A HashKey that appears twice makes Hashtable.Add throw; that item is
-                            // reported and skipped by the inner catch.
+                            // A HashKey that appears twice is reported and skipped by the inner
+                            // catch.
                             _childelementhash.Add(item.HashKey, newchildcontrol);
                             workhash.Remove(item.HashKey);
                         }
@@ -1003,14 +1008,12 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                             if (old != null)
                             {
                                 Children.Remove(old);
+                                _childelementhash.Remove(viewmodel.HashKey);
                                 old.Dispose();
                             }
                             else
                             {
-                                // A key with no entry in the table ends up here; building the
-                                // message then reads GetType on null, which throws outside the
-                                // CommonException catch.
-                                throw new PhotoMovieException(BasicErrorCode.NotComponent, "Target Object is not ChildControlBase :" + _childelementhash[viewmodel.HashKey].GetType().FullName, GetType());
+                                throw new PhotoMovieException(BasicErrorCode.NotComponent, "Target Object is not ChildControlBase :" + _childelementhash[viewmodel.HashKey]?.GetType().FullName, GetType());
                             }
                         }
                         else
