@@ -719,6 +719,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                                         var drawpoly = MyPoly.GetPoly(AnimationTime);
                                         PolyCalculator.Mul(drawpoly, RenderMatrix);
                                         rendertarget.DrawPoly(rendertexture, finaltexture, drawpoly);
+                                        rendertexture.Dispose();
                                     }
                                     finally
                                     {
@@ -749,6 +750,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                                     var drawpoly = MyPoly.GetPoly(AnimationTime);
                                     PolyCalculator.Mul(drawpoly, RenderMatrix);
                                     rendertarget.DrawPoly(rendertexture, drawtexture, drawpoly);
+                                    rendertexture.Dispose();
                                 }
                                 else
                                 {
@@ -1379,13 +1381,12 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
         public long GetRealPosition(double pos)
         {
             // 前処理等を考慮した、表示開始時間から引数posに与えた割合の位置に達するまでの時間を求める
-            long hikkon = ParentCanvas.GetRealPosition(BeginTime);   // 子ペインの原点
 
             if (EnterTimeCordinate)
             {
                 if (pos < EnterTimeCordinateRatio)
                 {
-                    return hikkon + (long)(EnterTimeCordinateTime * (pos / EnterTimeCordinateRatio));
+                    return (long)(EnterTimeCordinateTime * (pos / EnterTimeCordinateRatio));
                 }
             }
 
