@@ -66,6 +66,30 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                     TransitionControl.Dispose();
                     TransitionControl = null;
                 }
+                if (disposing)
+                {
+                    foreach (IPixelShader curr in PrevShaders)
+                    {
+                        curr.Dispose();
+                    }
+                    PrevShaders.Clear();
+                    foreach (IPixelShader curr in PostShaders)
+                    {
+                        curr.Dispose();
+                    }
+                    PostShaders.Clear();
+                    foreach (MatrixResourceBase curr in PrevRenderMatrixs)
+                    {
+                        curr.Dispose();
+                    }
+                    PrevRenderMatrixs.Clear();
+                    foreach (MatrixResourceBase curr in PostRenderMatrixs)
+                    {
+                        curr.Dispose();
+                    }
+                    PostRenderMatrixs.Clear();
+                }
+                base.Dispose(disposing);
             }
             /**
              * <summary>
@@ -370,11 +394,17 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                     try
                     {
                         // Items with child view models are flattened by recursion into the same
-                        // target list. A recursive call also clears the target first, which drops
-                        // the items added before it.
+                        // target list. The recursion fills its own list first, so the items added
+                        // before it are kept.
                         if (curr.ViewModels != null)
                         {
-                            CreateEffects(target, curr.ViewModels);
+                            List<IPixelShader> children =
+                                new List<IPixelShader>();
+                            CreateEffects(children, curr.ViewModels);
+                            foreach (IPixelShader child in children)
+                            {
+                                target.Add(child);
+                            }
                         }
                         else
                         {
@@ -422,7 +452,13 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                     {
                         if (curr.ViewModels != null)
                         {
-                            CreateMatrixs(target, curr.ViewModels);
+                            List<MatrixResourceBase> children =
+                                new List<MatrixResourceBase>();
+                            CreateMatrixs(children, curr.ViewModels);
+                            foreach (MatrixResourceBase child in children)
+                            {
+                                target.Add(child);
+                            }
                         }
                         else
                         {
@@ -1233,7 +1269,14 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                     TextLayerElementHash.Clear();
                     TextLayerElementHash = null;
                 }
+                foreach (TransitionTip curr in _transitions)
+                {
+                    curr.Dispose();
+                }
+                _transitions.Clear();
+                _transitionhash.Clear();
             }
+            base.Dispose(disposing);
         }
         /**
          * <summary>プロパティデータバインディング</summary>
@@ -1521,6 +1564,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                         // Only the last tip draws into the shared rendertexture, with alphablend
                         // true. That keeps the background and the previous layer that are already
                         // on screen under it.
+                        target.Dest = rendertexture;
                         target.DoRender(TriggerTime, true);
                     }
                     finally
@@ -1622,7 +1666,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                         {
                             throw new PhotoMovieException(
                                 BasicErrorCode.OBJECT_TYPE_MISSMATCH,
-                                "Target Canvas is not IChildControlBase :" + ChildElementHash[meta.Canvas.HashKey].GetType().FullName, this.GetType());
+                                "Target Canvas is not IChildControlBase :" + ChildElementHash[meta.Canvas.HashKey]?.GetType().FullName, this.GetType());
                         }
                     }
                 }
@@ -1689,6 +1733,11 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                             curr as IBasicViewModel;
                         if (meta != null)
                         {
+                            if (ChildElementHash.ContainsKey(curr.HashKey))
+                            {
+                                throw new BasicException(
+                                    BasicErrorCode.InvalidParam, "ChildElementItems::item", this.GetType());
+                            }
                             ChildControlBase sceneobj =
                                 oldhash[curr.HashKey] as ChildControlBase;
                             if (sceneobj == null)
@@ -1819,7 +1868,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                                 throw new BasicException(
                                     BasicErrorCode.OBJECT_TYPE_MISSMATCH,
                                     "Target Object is not ChildControlBase :" +
-                                        ChildElementHash[vmbase.HashKey].GetType().FullName, this.GetType());
+                                        ChildElementHash[vmbase.HashKey]?.GetType().FullName, this.GetType());
                             }
                             ChildElementHash.Remove(vmbase.HashKey);
                         }
@@ -1878,14 +1927,20 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                     try
                     {
                         ChildControlBase child =
-                            ObjectCreator.CreateControl(meta.TargetControl);
-                        child.Parent = parent;
-                        child.DataContext = curr;
-                        newlist.Add(child);
-                        // Hashtable.Add throws on a duplicate HashKey. The control has already
-                        // been added to newlist at that point, so it is still appended to the
-                        // layer.
-                        targethash.Add(curr.HashKey, child);
+                            targethash[curr.HashKey] as ChildControlBase;
+                        if (child != null)
+                        {
+                            newlist.Add(child);
+                        }
+                        else
+                        {
+                            child =
+                                ObjectCreator.CreateControl(meta.TargetControl);
+                            child.Parent = parent;
+                            child.DataContext = curr;
+                            newlist.Add(child);
+                            targethash.Add(curr.HashKey, child);
+                        }
                     }
                     catch (CommonException e)
                     {
@@ -1947,7 +2002,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                             {
                                 throw new BasicException(
                                     BasicErrorCode.OBJECT_TYPE_MISSMATCH,
-                                    "Target Object is not ChildControlBase :" + targethash[vmbase.HashKey].GetType().FullName, typeof(ContextCanvas));
+                                    "Target Object is not ChildControlBase :" + targethash[vmbase.HashKey]?.GetType().FullName, typeof(ContextCanvas));
                             }
                             targethash.Remove(vmbase.HashKey);
                         }
@@ -2015,6 +2070,11 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                         // VMから作成
                         try
                         {
+                            if (TextLayerElementHash.ContainsKey(curr.HashKey))
+                            {
+                                throw new BasicException(
+                                    BasicErrorCode.InvalidParam, "TextLayerItems::item", this.GetType());
+                            }
                             ChildControlBase newobj =
                                 ObjectCreator.CreateControl(meta.TargetControl);
                             newobj.Parent = this;
@@ -2117,7 +2177,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                                 throw new BasicException(
                                     BasicErrorCode.OBJECT_TYPE_MISSMATCH,
                                     "Target Object is not ChildControlBase :" +
-                                        TextLayerElementHash[vmbase.HashKey].GetType().FullName, this.GetType());
+                                        TextLayerElementHash[vmbase.HashKey]?.GetType().FullName, this.GetType());
                             }
                             TextLayerElementHash.Remove(vmbase.HashKey);
                         }
