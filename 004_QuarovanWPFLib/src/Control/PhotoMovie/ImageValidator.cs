@@ -144,6 +144,10 @@ public class ImageValidator : ValidateControlBase
                 SourceFormat = imagehandle.GetVideoFormat();
                 // Ownership moves to the field. Nulling the local keeps the finally block from
                 // disposing the handle that is now stored.
+                if (_videohandle != null)
+                {
+                    _videohandle.Dispose();
+                }
                 _videohandle = imagehandle;
                 imagehandle = null;
             }
