@@ -140,7 +140,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                 }
                 if (ExtPathBrushResource != null)
                 {
-                    foreach (var item in ExtPathBrushResource) item.Dispose();
+                    foreach (var item in ExtPathBrushResource) if (item != null) item.Dispose();
                     ExtPathBrushes = null;
                 }
                 if (Geometry != null)
@@ -150,7 +150,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                 }
                 if (ImageTextures != null)
                 {
-                    foreach (var item in ImageTextures) item.Dispose();
+                    foreach (var item in ImageTextures) if (item != null) item.Dispose();
                     ImageTextures = null;
                 }
             }
@@ -317,7 +317,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                 return;
             if (StrokeType == PathStrokeType.Regional || StrokeType == PathStrokeType.RegionalSeries)
             {
-                if (ImageTextures != null && ImageTextures.Length > 0)
+                if (ImageTextures != null && ImageTextures.Length > 0 && ActiveStrokeWidth > 0)
                 {
                     // Path length, dash offsets and tip spacing are measured in a 1024-unit space
                     // with x stretched by aspect, so offsets and widths are fractions of that
@@ -368,8 +368,6 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                             {
                                 var width = ActiveStrokeWidth;
                                 var texsize = ImageTextures[imageindex].GetSize();
-                                imageindex++;
-                                imageindex %= ImageTextures.Length;
                                 // Multiplying by aspect keeps the image's proportion on the
                                 // target. Example: width 0.05, a 200x100 image and aspect 16/9
                                 // give a height of 0.05*0.5*1.778 ≈ 0.044.
@@ -453,6 +451,8 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                                     // effect chain; the plain texture draw above does not use it.
                                     DoPixelShader(effects, rendertarget, texs[imageindex], srcrc, srcrc, layout1);
                                 }
+                                imageindex++;
+                                imageindex %= ImageTextures.Length;
                             }
                             delayindex++;
                         }
@@ -470,7 +470,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             }
             else
             {
-                if (PathBrushResource != null || FaceBrushResource != null)
+                if (PathBrushResource != null)
                 {
                     // Here the dash settings feed the pen rather than tip spacing, and the pen is
                     // rebuilt on every render.
@@ -484,7 +484,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
         public void SetFaceBrush()
         {
             // The old resource is disposed first. A null FaceBrush leaves FaceBrushResource null,
-            // and RenderBody's brush branch is skipped only when both brush resources are null.
+            // and RenderBody's brush branch is skipped whenever PathBrushResource is null.
             if (FaceBrushResource != null)
             {
                 FaceBrushResource.Dispose();
@@ -528,7 +528,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
         public void SetExtPathBrushes()
         {
             foreach (var res in ExtPathBrushResource)
-                res.Dispose();
+                if (res != null) res.Dispose();
             if (ExtPathBrushes == null)
             {
                 ExtPathBrushResource = new ResourceBase[0];
