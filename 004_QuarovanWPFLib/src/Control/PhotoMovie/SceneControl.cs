@@ -149,7 +149,6 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             Common.MatrixCalculator.MatrixTranslation(baseMatrix, this.LeftPos, this.TopPos, 0);
             Common.MatrixCalculator.Mul(baseMatrix, GetMyMatrix(rendertarget));
             Common.MatrixCalculator.Mul(baseMatrix, matrix);
-            rendertarget.FillRect(BgColor, _rect, baseMatrix);
 
             // Children may modify the matrix they receive. baseMatrix is therefore reset from this
             // copy before each child, so that every child starts from the scene transform.
