@@ -518,7 +518,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             time = ParentCanvas.GetRealPosition(time);
             
             base.StandByRunningPreview(time);
-            VideoCache.StandByRunningPreview(time);
+            VideoCache.StandByRunningPreview((long)(time * Pitch));
         }
 
         public override void ReleaseResource(StandByControlParam param)
@@ -666,6 +666,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             // Try～Catch～Finally
             try
             {
+                ctl.TargetStockImage = null;
                 if (!string.IsNullOrEmpty(option))
                 {
                     // バイナリモードの場合
@@ -724,9 +725,9 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             var ctl = depend as StockImageControl;
             if (ctl == null)
                 return;
-            // This is forwarded to the cache VM on every change. CalcDuration is not recomputed
-            // here.
+            // This is forwarded to the cache VM on every change, and CalcDuration is recomputed.
             ctl.VideoCacheVM.BeginPosition = ctl.BeginPosition;
+            ctl.CalcSourceDuration();
         }
 
         /// <summary>
