@@ -931,6 +931,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                 text._textformatview.Dispose();
                 text._textformatview = null;
             }
+            OnChangedText(d, e);
             try
             {
                 if (text.TextFormatter != null)
@@ -1590,7 +1591,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
         public static readonly DependencyProperty VerticalProperty
             = DependencyProperty.Register(
                 "Vertical", typeof(bool), typeof(TextControl),
-                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender));
+                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(OnChangedText)));
 
         /// <summary>
         /// 縦書きかどうかを指定します
@@ -1616,7 +1617,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
         public static readonly DependencyProperty UseTagProperty
             = DependencyProperty.Register(
                 "UseTag", typeof(bool), typeof(TextControl),
-                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender));
+                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(OnChangedText)));
 
         /// <summary>
         /// 特殊文字を使うかどうかを指定します
