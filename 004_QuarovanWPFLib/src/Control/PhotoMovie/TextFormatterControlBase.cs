@@ -98,7 +98,9 @@ namespace Quarovan.WPFLib.Control.PhotoMovie {
                 }
                 if (ExtPathBrushes != null) {
                     foreach (var ext in ExtPathBrushes) {
-                        ext.Dispose();
+                        if (ext != null) {
+                            ext.Dispose();
+                        }
                     }
                     ExtPathBrushes = null;
                 }
@@ -395,7 +397,9 @@ namespace Quarovan.WPFLib.Control.PhotoMovie {
         }
         public void SetExtPathBrushes() {
             foreach (var brush in ExtPathBrushes) {
-                brush.Dispose();
+                if (brush != null) {
+                    brush.Dispose();
+                }
             }
             ExtPathBrushes = new ResourceBase[ParentTextControl.ExtPathBrushes.Count];
             for (int i = 0; i < ParentTextControl.ExtPathBrushes.Count; ++i) {
@@ -1179,6 +1183,10 @@ namespace Quarovan.WPFLib.Control.PhotoMovie {
                             MatrixCalculator.Mul(newmylocalmatrix, part.MyMatrix);
                         }
                         BrushLocalMatrix = newmylocalmatrix;
+                        if (target != null) {
+                            target.Dispose();
+                            target = null;
+                        }
                         target = param.TargetBrush.GetResource(rendertarget, 0);
                         if (target == null) {
                             continue;
