@@ -882,7 +882,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                     break;
             }
             // offset moves from the block's right edge to the center of the first column.
-            offset -= LineHorzWidth[0] / 2;
+            offset -= tcount > 0 ? LineHorzWidth[0] / 2 : 0;
             int formindex = 0;
             for (int line = 0; line < WordCountPerLine.Length; line++)
             {
@@ -1372,7 +1372,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                 // animation takes. The remaining (1 - f1) of the duration is split into
                 // (targetcount - 1) equal start delays.
                 double f1 = 1.0 / (targetcount - targetcount * delayparam + delayparam);
-                delay = (long)(AnimationDuration * (1.0 - f1) / (targetcount - 1));
+                delay = targetcount > 1 ? (long)(AnimationDuration * (1.0 - f1) / (targetcount - 1)) : 0;
                 // Worked numbers for the overlap branch with a duration of 1000 and 4 lines. A
                 // parameter of 1 gives f1 = 1, a delay of 0 and a ratio of 1, so all lines run
                 // together. A parameter of 0 gives f1 = 1/4, a delay of 1000*0.75/3 = 250 and a
