@@ -114,10 +114,11 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                         scopeIndex = part.IsFormScope;
                     }
 
-                    // A group still open at the end of a column is closed here, without the extra
+                    // A group still open at the end of a column is closed here, with the same
                     // outline allowance.
                     if (scopeIndex != 0)
                     {
+                        vertPos += TotalStrokeWidth * 2.0;
                         double center = horzPos + horzSize / 2.0;
                         min = Math.Min(min, center - vertPos / 2.0);
                         max = Math.Max(max, center + vertPos / 2.0);

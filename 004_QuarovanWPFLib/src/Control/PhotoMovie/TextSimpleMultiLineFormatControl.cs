@@ -467,10 +467,11 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                     }
                     nbefore = word.IsFormScope;
                 }
-                // A group still open at the end of a line is closed here. No stroke width is added
-                // at this point.
+                // A group still open at the end of a line is closed here, with the stroke width
+                // added as inside the loop.
                 if (nbefore != 0)
                 {
+                    NCurrent += TotalStrokeWidth * 2;
                     FormedPartsInfo pinfo = new FormedPartsInfo();
                     pinfo.Index = nbefore;
                     pinfo.Width = NCurrent;

@@ -293,10 +293,11 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                 }
                 isformscope = part.IsFormScope;
             }
-            // A run that reaches the end of the text is closed here; unlike the closes above, no
-            // stroke width is added to it.
+            // A run that reaches the end of the text is closed here, with the stroke width on
+            // both sides as above.
             if (isformscope != 0)
             {
+                offset += TotalStrokeWidth * 2;
                 horzsize = Math.Max(horzsize, offset);
                 FormedPartsInfo fpinfo = new FormedPartsInfo();
                 fpinfo.Index = isformscope;

@@ -264,6 +264,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                 // A group still open at the end has not been compared yet.
                 if (prevFormScope != 0)
                 {
+                    wordWidth += TotalStrokeWidth * 2;
                     now = Math.Max(now, wordWidth);
                 }
                 return now;
