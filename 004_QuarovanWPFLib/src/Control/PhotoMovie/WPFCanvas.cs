@@ -175,6 +175,7 @@ public class WPFCanvas : BasicWPFCanvas, IDisposable
     void WPFCanvas_Loaded(object sender, RoutedEventArgs e)
     {
         // From here DoTrigger runs once per WPF frame. The handler is removed only in Dispose.
+        CompositionTarget.Rendering -= CompositionTarget_Rendering;
         CompositionTarget.Rendering += CompositionTarget_Rendering;
 
     }
