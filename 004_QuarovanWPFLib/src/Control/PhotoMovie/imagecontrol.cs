@@ -110,11 +110,11 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             {
                 if (MyDuration.IsTimeRate)
                 {
-                    // Scaled by Pitch into source time. For example, Duration 400, TimeRate 1.0
-                    // and Pitch 2.0 give 800.
-                    return (long)(Duration * MyDuration.TimeRate * Pitch);
+                    // Scaled by ActualPitch into source time. For example, Duration 400, TimeRate 1.0
+                    // and pitch 2.0 give 800.
+                    return (long)(Duration * MyDuration.TimeRate * ActualPitch);
                 }
-                return (long)(MyDuration.TimeValue * Pitch);
+                return (long)(MyDuration.TimeValue * ActualPitch);
             }
         }
 
@@ -587,6 +587,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             if (ctrl == null) return;
 
             ctrl._videocachevm.BeginPosition = ctrl.BeginPosition;
+            ctrl.CalcSourceDuration();
         }
 
         private static void OnChangedPitch(DependencyObject depend, DependencyPropertyChangedEventArgs args)
@@ -1446,7 +1447,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                         offset.X *= renderindex.Width;
                         offset.Y *= renderindex.Height;
 
-                        MatrixCalculator.MatrixTranslation(rendermat2, offset.X, offset.Y, 1.0);
+                        MatrixCalculator.MatrixTranslation(rendermat2, offset.X, offset.Y, 0);
                     }
                     MatrixCalculator.Mul(rendermat2, rendermat);
 
@@ -1526,7 +1527,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             base.StandByRunningPreview(time);
 
             if (_imagetip != null) _imagetip.StandByRunningPreview(time);
-            if (_videocache != null) _videocache.StandByRunningPreview(time);
+            if (_videocache != null) _videocache.StandByRunningPreview((long)(time * ActualPitch));
         }
 
         public override void ReleaseResource(StandByControlParam param)
