@@ -256,6 +256,10 @@ namespace Quarovan.WPFLib.Effect
 
                             {
                                 // A new tex0 is allocated on every loop pass.
+                                if (tex0 != null)
+                                {
+                                    tex0.Dispose();
+                                }
                                 tex0 = new DesignTexture();
                                 tex0.CreateFloatingTexture(D3DTextureType.RenderTarget, (int)texsize.Width, (int)texsize.Height);
                                 CD3D10Wrapper.DoHLSLRender(Technique, 6, tex0, rect, destpoly, false);
@@ -339,6 +343,10 @@ namespace Quarovan.WPFLib.Effect
                 if (tex3 != null)
                 {
                     tex3.Dispose();
+                }
+                if (tex0 != null)
+                {
+                    tex0.Dispose();
                 }
                 if (ret != null)
                 {
