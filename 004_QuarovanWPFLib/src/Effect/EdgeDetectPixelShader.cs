@@ -195,8 +195,8 @@ namespace Quarovan.WPFLib.Effect
                     scale = 1.0;
                 }
 
-                // The shader scale is always set to 0 here, whatever the value computed above.
-                this._scale.Set(0.0);
+                // The shader scale receives the value computed above.
+                this._scale.Set(scale);
 
                 this._edgeforce.Set(this.EdgeForce);
                 this._edgehigh.Set(this.EdgeHigh);
