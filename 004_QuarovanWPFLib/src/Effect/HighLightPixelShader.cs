@@ -363,6 +363,10 @@ namespace Quarovan.WPFLib.Effect
                         //結果の合成
                         CD3D10Wrapper.DoHLSLRender(this.Technique, 1,
                             newdest, rcSrc2, poly, this.RenderAlpha);
+                        if (cansrcdispose)
+                        {
+                            src.Release();
+                        }
                         DesignTexture outdest1 = newdest;
                         newdest = null;
                         return outdest1;
