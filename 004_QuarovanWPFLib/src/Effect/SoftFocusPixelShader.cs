@@ -188,12 +188,11 @@ namespace Quarovan.WPFLib.Effect
 										ShaderScale.Set(scale * ScaleVert);
 
 										// In the reduced path the final pass draws with the unit
-										// rectangle, the normalised polygon and no alpha, not with
-										// poly or RenderAlpha.
+										// rectangle, poly and RenderAlpha, as the full-size path does.
 										dt2 = CreateDestTexture(dest, szDest);
 
 										CD3D10Wrapper.DoHLSLRender(Technique, (uint)PassType.Step2,
-											dt2, rc, drawPoly, false);
+											dt2, rc, poly, RenderAlpha);
 									}
 
 									// dt2 is set to null before returning so that the finally
