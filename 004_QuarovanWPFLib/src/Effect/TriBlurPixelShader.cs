@@ -283,6 +283,10 @@ namespace Quarovan.WPFLib.Effect
                                     {
                                         ret = CreateDestTexture(dest, szDest);
                                         rd.Render(tex2, ret, texsize, poly, RenderAlpha);
+                                        if (cansrcdispose)
+                                        {
+                                            src.Release();
+                                        }
                                         ret2 = ret;
                                         ret = null;
                                         return ret2;
@@ -323,6 +327,10 @@ namespace Quarovan.WPFLib.Effect
                                 // Technique 2 is the second blur pass combined with the blend
                                 // against _blendtexture (src at this point).
                                 CD3D10Wrapper.DoHLSLRender(Technique, 2, ret, rect, poly, RenderAlpha);
+                                if (cansrcdispose)
+                                {
+                                    src.Release();
+                                }
                                 ret2 = ret;
                                 ret = null;
                                 return ret2;
