@@ -91,7 +91,7 @@ namespace Quarovan.WPFLib.Model.PhotoMovie {
 
 		/// <summary>
 		/// The resource is looked up once on first access and cached; changing Target afterwards
-		/// does not clear the cache, so the old resource keeps being returned.
+		/// clears the cache, so the next access looks up the new resource.
 		/// </summary>
 		public Resource TargetResource {
 			get {
@@ -108,6 +108,7 @@ namespace Quarovan.WPFLib.Model.PhotoMovie {
 			}
 			set {
 				_target.TargetString = value;
+				_targetresource = null;
 			}
 		}
 
