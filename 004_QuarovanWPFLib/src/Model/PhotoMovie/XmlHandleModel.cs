@@ -210,7 +210,10 @@ namespace Quarovan.WPFLib.Model.PhotoMovie
             // Style is copied into PencilStyle, which is the value the Style and PencilStyle
             // getters return.
             if (this._style.IsDefined)
+            {
                 this._pencilstyle.TargetString = _style.TargetString;
+                this._style.Undefine();
+            }
 
             AttachStyle();
         }
@@ -231,9 +234,11 @@ namespace Quarovan.WPFLib.Model.PhotoMovie
             {
                 if (string.IsNullOrEmpty(node.NamespaceURI))
                 {
-                    // GetProperty returns null for an XML attribute with no matching property, and
-                    // the next line then throws.
+                    // GetProperty returns null for an XML attribute with no matching property;
+                    // such attributes are skipped.
                     PropertyInfo check22 = target.GetType().GetProperty(node.LocalName);
+                    if (check22 == null)
+                        continue;
 
                     object[] attrs = check22.GetCustomAttributes(typeof(ConverterAttribute), false);
 
