@@ -11,6 +11,7 @@ namespace Quarovan.WPFLib.Resources {
     public LinearGradientBrush()
       : base() {
       D2DGradientStops = new CD2DGradientStop[0];
+      SetValue(GradientStopsProperty, new ObservableCollection<GradientStop>());
     }
 
     /// <summary>
@@ -124,7 +125,7 @@ namespace Quarovan.WPFLib.Resources {
         );
 
     /// <summary>
-    /// This default collection instance is shared by every brush that does not set its own.
+    /// Each brush is given its own collection instance in the constructor.
     /// </summary>
     public static readonly DependencyProperty GradientStopsProperty =
         DependencyProperty.Register(
