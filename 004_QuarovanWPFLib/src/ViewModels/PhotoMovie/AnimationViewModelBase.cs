@@ -189,7 +189,17 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
         public IEasingFunctionViewModel EasingFunction
         {
             get { return this._easingfunction; }
-            set { this._easingfunction = value; RaisePropertyChanged("EasingFunction"); }
+            set {
+                this._easingfunction = value;
+                PencilViewModelBase easingvm = value as PencilViewModelBase;
+                IAttribute easingattr = this._baseelement.PickAttribute("EasingFunction");
+                if (easingvm != null) {
+                    easingattr.TargetObject = easingvm.AttachedModel;
+                } else if (value == null) {
+                    easingattr.Undefine();
+                }
+                RaisePropertyChanged("EasingFunction");
+            }
         }
 
         public abstract string TargetControl

@@ -710,9 +710,14 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
             get { return this._easingfunction; }
             set
             {
-                // Only the view model reference changes; the model's EasingFunction stays as it
-                // was, so output and clones keep the old easing.
                 this._easingfunction = value;
+                PencilViewModelBase easingvm = value as PencilViewModelBase;
+                IAttribute easingattr = this._keyfarme.PickAttribute("EasingFunction");
+                if (easingvm != null) {
+                    easingattr.TargetObject = easingvm.AttachedModel;
+                } else if (value == null) {
+                    easingattr.Undefine();
+                }
                 RaisePropertyChanged("EasingFunction");
             }
         }
