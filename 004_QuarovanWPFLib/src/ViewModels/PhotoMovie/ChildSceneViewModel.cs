@@ -435,12 +435,33 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
             {
                 return _childsceneelement.AttachTemplate;
             }
-            // Setting this always rebuilds children from the template, even for null or empty, and
-            // then throws because no such template exists.
+            // Setting this rebuilds children from the template, or from the model when null or
+            // empty, and then rebuilds the variable list.
             set
             {
                 _childsceneelement.AttachTemplate = value;
-                CreateTemplateData();
+                if (ChildElementItems != null)
+                {
+                    ChildElementItems.CollectionChanged -= ChildElementItems_CollectionChanged;
+                }
+                if (String.IsNullOrEmpty(value))
+                {
+                    var prop = new ObservableCollection<IBasicViewModel>();
+                    foreach (var childelm in _childsceneelement.ChildElements)
+                    {
+                        var vm = CreateViewModel(childelm.TargetViewModel);
+                        vm.Attach(childelm);
+                        vm.Parent = this;
+                        prop.Add(vm);
+                    }
+                    ChildElementItems = prop;
+                }
+                else
+                {
+                    CreateTemplateData();
+                }
+                ChildElementItems.CollectionChanged += ChildElementItems_CollectionChanged;
+                RecreateVariable();
                 RaisePropertyChanged("AttachTemplate");
             }
         }
