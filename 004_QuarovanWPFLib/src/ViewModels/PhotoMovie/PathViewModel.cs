@@ -58,6 +58,13 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 				_pathbrush = this.CreateViewModel(_pathelement.PathBrush.TargetViewModel);
 				_pathbrush.Attach(_pathelement.PathBrush);
 			}
+			this.ExtPathBrushes.Clear();
+			foreach (IBasicModelElement pen in _pathelement.ExtPathBrushes)
+			{
+				IBasicViewModel vm = this.CreateViewModel(pen.TargetViewModel);
+				vm.Attach(pen);
+				this.ExtPathBrushes.Add(vm);
+			}
 			this.TipEffects = this.CreateEffectList(_pathelement.TipEffects);
 			this.PrevTipEffects = this.CreateEffectList(_pathelement.PrevTipEffects);
 			this.PostTipEffects = this.CreateEffectList(_pathelement.PostTipEffects);
