@@ -53,7 +53,10 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 			var val=_refpropinfo.GetValue(_refference, null);
 			for(int i=0;i<_targets.Length;i++)
 			{
-				_targetpropinfos[i].SetValue(_targets[i], val, null);
+				if(_targetpropinfos[i]!=null)
+				{
+					_targetpropinfos[i].SetValue(_targets[i], val, null);
+				}
 			}
 		}
 	}
