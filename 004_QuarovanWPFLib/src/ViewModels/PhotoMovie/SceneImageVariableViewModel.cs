@@ -117,6 +117,7 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 				throw new PhotoMovieException(BasicErrorCode.TargetElementTypeWrong,
 				"(ImageVariableViewModel)"+target.GetType().FullName, GetType());
 			////////////////////////////////////////////////////////////////////////
+			TargetVariable = null;
 			Animations.CollectionChanged -= AnimationCollectionChange;
 			Source = imagevar.Source;
 			BeginPosition=imagevar.BeginPosition;
