@@ -113,7 +113,9 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 				throw new PhotoMovieException(BasicErrorCode.TargetElementTypeWrong,
 				"(StockImageViewModel)"+target.GetType().FullName, GetType());
 			////////////////////////////////////////////////////////////////////////
+			TargetVariable = null;
 			Animations.CollectionChanged -= AnimationCollectionChange;
+			Effects.CollectionChanged -= Effects_CollectionChanged;
 			Source = imagevar.Source;
 			BeginPosition=imagevar.BeginPosition;
 			Pitch = imagevar.Pitch;
@@ -124,6 +126,7 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 			CopyList(imagevar.Animations, Animations);
 		    // Assigned last so the setters above do not write back into the source target.
 		    _targetvariable = imagevar;
+			Effects.CollectionChanged += Effects_CollectionChanged;
 			Animations.CollectionChanged += AnimationCollectionChange;
         }
 		/// <summary>
