@@ -439,10 +439,25 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie {
             get { return _sceneelement.AttachTemplate; }
             set {
                 _sceneelement.AttachTemplate = value;
+                if (Templates != null) {
+                    Templates.CollectionChanged -= TemplatesCollectionChanged;
+                }
 
                 // The model is written first, since CreateTemplateData reads the name back; an
                 // unknown name throws after the model already holds it.
-                CreateTemplateData();
+                if (string.IsNullOrEmpty(value)) {
+                    var templates = new ObservableCollection<IBasicViewModel>();
+                    foreach (IBasicModelElement r in _sceneelement.ChildElements) {
+                        var vm = CreateViewModel(r.TargetViewModel);
+                        vm.Attach(r);
+                        vm.Parent = this;
+                        templates.Add(vm);
+                    }
+                    Templates = templates;
+                } else {
+                    CreateTemplateData();
+                }
+                Templates.CollectionChanged += TemplatesCollectionChanged;
 
                 // Variables are rebuilt for the new template before bindings are told.
                 RecreateVariable();
