@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows;
 using Quarovan.WPFLib.Behavior;
 using Quarovan.WPFLib.Common;
@@ -23,9 +24,10 @@ namespace Tests
             public string ObjectName => "Image01";
             public bool AnimationDirty { get; set; }
             public bool Active { get; set; } = true;
+            public AnimationHandler Handler;
             public void DoUpdate() { }
-            public void AddAnimation(string name, AnimationAction add) { }
-            public void RemoveAnimation(string name, AnimationAction remove) { }
+            public void AddAnimation(string name, AnimationAction add) { Handler?.AddAnimation(name, add); }
+            public void RemoveAnimation(string name, AnimationAction remove) { Handler?.RemoveAnimation(name, remove); }
             public string GetAnimationTarget(string name, out IBasicChildControl target) { target = this; return name; }
             public void StandBy(StandByControlParam param) { }
             public void ReleaseResource(StandByControlParam param) { }
@@ -37,6 +39,13 @@ namespace Tests
             public int ActiveAnimationLoopCountByStage(PlayStage stage) => ActiveAnimationLoopCount;
             public long ActiveAnimationLoopTimeByStage(PlayStage stage) => 0;
             public void Dispose() { }
+        }
+
+        // Mono has no WPF data binding for the actions built from view models.
+        class UnboundAction : DoubleAnimationAction
+        {
+            protected override void DataBinding(object source) { }
+            protected override void Dispose(bool disposing) { }
         }
 
         static AnimationAction Key(double begin, double length, double from, double to)
@@ -68,6 +77,18 @@ namespace Tests
             Assert.Equal(0.5, handler.GetAnimateValue(Element.ScaleProperty, 6250000L));
             // The nearest trigger follows the same loop: 0.8 s is 0.3 s into the second loop.
             Assert.Equal(2500000L, handler.GetControler("Scale").GetNearestTriggerTime(8000000L));
+        }
+
+        [Fact]
+        public void HandlerDisposesTheAnimationsOnItsOwnElement()
+        {
+            AnimationHandler.ObjectCreateDelegate = viewmodel => new UnboundAction { TargetName = "Scale" };
+            var element = new Element();
+            element.Handler = new AnimationHandler(element);
+            var animation = ObjectCreator.CreateAnimationElement("DoubleAnimation");
+            element.Handler.AddAnimation(new List<object> { ObjectCreator.CreateViewModel(animation.TargetViewModel, null) });
+            Assert.NotNull(element.Handler.GetControler("Scale"));
+            element.Handler.Dispose();
         }
     }
 }

@@ -1,9 +1,11 @@
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Xml;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
 using Quarovan.WPFLib.Model.PhotoMovie;
+using Quarovan.WPFLib.ViewModels.PhotoMovie;
 using Xunit;
 
 namespace Tests
@@ -70,6 +72,39 @@ namespace Tests
 
             var scene = (Scene)Load("<ContextHandler><SceneElements><Scene Duration='five'/></SceneElements></ContextHandler>").SceneElements.Single();
             Assert.Throws<ResourceException>(() => scene.Duration);
+        }
+
+        static XmlElement Output(XmlHandleModel model)
+        {
+            var doc = new XmlDocument();
+            doc.AppendChild(doc.CreateElement("Root"));
+            model.Output(doc.DocumentElement, doc);
+            return (XmlElement)doc.DocumentElement.FirstChild;
+        }
+
+        [Fact]
+        public void StyleIsWrittenOnceSoTheOutputReadsBack()
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml("<BrightnessEffect Style='S'/>");
+            var effect = new BrightnessEffect();
+            effect.Parse(doc.DocumentElement);
+            var written = Output(effect);
+            Assert.False(written.HasAttribute("Style"));
+            Assert.Equal("S", written.GetAttribute("PencilStyle"));
+            new BrightnessEffect().Parse(written);
+        }
+
+        [Fact]
+        public void ClearedEasingLeavesTheModel()
+        {
+            var animation = new BoolAnimation();
+            var viewmodel = new BoolAnimationViewModel(null);
+            viewmodel.Attach(animation);
+            animation.PickAttribute("EasingFunction").TargetObject = new BackEase();
+            viewmodel.EasingFunction = null;
+            Assert.Null(animation.EasingFunction);
+            Assert.Null(Output(animation).SelectSingleNode("EasingFunction"));
         }
     }
 }
