@@ -21,21 +21,21 @@ namespace Quarovan.WPFLibCore
 
         public static CDXDInfo D3DInfo()
         {
-            CDXDInfo cDXDInfo = new CDXDInfo();
+            CDXDInfo info = new CDXDInfo();
             unsafe
             {
                 // Called for its side effect before the flags are read; the returned pointer is
                 // not used.
                 DLL.CXInfoString();
-                cDXDInfo.IsInitD3D10 = DLL.CXIsInitD3D10();
-                cDXDInfo.IsRunningWarp = DLL.CXIsRunningWarp();
-                cDXDInfo.IsInitD2D = DLL.CXIsInitD2D();
-                cDXDInfo.IsInitDWrite = DLL.CXIsInitDWrite();
-                cDXDInfo.IsInitMF = DLL.CXIsInitMF();
+                info.IsInitD3D10 = DLL.CXIsInitD3D10();
+                info.IsRunningWarp = DLL.CXIsRunningWarp();
+                info.IsInitD2D = DLL.CXIsInitD2D();
+                info.IsInitDWrite = DLL.CXIsInitDWrite();
+                info.IsInitMF = DLL.CXIsInitMF();
                 // Copies the native null-terminated string into a managed string, so the result
                 // outlives the native buffer.
-                cDXDInfo.D3D10Device = new string(DLL.CXGetDeviceName());
-                return cDXDInfo;
+                info.D3D10Device = new string(DLL.CXGetDeviceName());
+                return info;
             }
         }
 

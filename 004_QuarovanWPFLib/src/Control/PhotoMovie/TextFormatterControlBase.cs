@@ -926,16 +926,16 @@ namespace Quarovan.WPFLib.Control.PhotoMovie {
                         }
                     }
                 }
-                var baredashnak = new DesignTexture();
+                var texsurf = new DesignTexture();
                 try {
                     var addrect = new Rect(0, 0, 1, 1);
                     CD3DSquarePoly squarepoly = new CD3DSquarePoly();
                     squarepoly.Normalize();
-                    baredashnak.Attach(D3DTextureType.A8R8G8B8, rendertarget.TargetTexture);
-                    pixelshader.TextureBlt(cache, baredashnak, addrect, squarepoly);
+                    texsurf.Attach(D3DTextureType.A8R8G8B8, rendertarget.TargetTexture);
+                    pixelshader.TextureBlt(cache, texsurf, addrect, squarepoly);
                 }
                 finally {
-                    baredashnak.Dispose();
+                    texsurf.Dispose();
                 }
             }
             finally {

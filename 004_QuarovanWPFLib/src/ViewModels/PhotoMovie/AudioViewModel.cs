@@ -3,7 +3,7 @@ using System.Windows;
 using System.Collections.ObjectModel;
 using Quarovan.WPFLib.Common;
 using Quarovan.WPFLib.Common.PhotoMovie;
-using Picture = Quarovan.WPFLib.Model.PhotoMovie.Audio;
+using AudioModel = Quarovan.WPFLib.Model.PhotoMovie.Audio;
 
 namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 {
@@ -19,7 +19,7 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 		/// whatever the input or canvas size.
 		/// </summary>
 		private static Size _normsize=new Size(1.0f,1.0f);
-		private Picture _audioelement;
+		private AudioModel _audioelement;
 		private ObservableCollection<IBasicViewModel> _animations;
 		/// <summary>
 		/// Not stored in the model, so it is not written by OutputBody and is not carried over by
@@ -55,7 +55,7 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 			{
 				throw new PhotoMovieException(BasicErrorCode.ArgIsNull, "elm", GetType());
 			}
-			Picture el=elm as Picture;
+			AudioModel el=elm as AudioModel;
 			if(el==null)
 			{
 				throw new PhotoMovieException(BasicErrorCode.InvalidCast, elm.GetType().FullName, GetType());
@@ -67,7 +67,7 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 		/// Replaces the attached model and builds a fresh Animations collection; every animation
 		/// must map to an AnimationViewModelBase or the whole parse fails.
 		/// </summary>
-		protected virtual void Parse(Picture elm)
+		protected virtual void Parse(AudioModel elm)
 		{
 			if(elm==null)
 			{

@@ -91,11 +91,11 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
             foreach (IBasicModelElement basicelm in elm.Animations)
             {
                 IBasicViewModel viewmodel = this.CreateViewModel(basicelm.TargetViewModel);
-                AnimationViewModelBase anignie = viewmodel as AnimationViewModelBase;
-                if (anignie != null)
+                AnimationViewModelBase anim = viewmodel as AnimationViewModelBase;
+                if (anim != null)
                 {
-                    anignie.Attach(basicelm);
-                    tmpcoll.Add(anignie);
+                    anim.Attach(basicelm);
+                    tmpcoll.Add(anim);
                 }
                 else
                 {
