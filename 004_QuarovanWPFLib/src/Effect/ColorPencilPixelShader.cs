@@ -71,7 +71,7 @@ namespace Quarovan.WPFLib.Effect
             typeof(double),
             typeof(ColorPencilPixelShader),
             new PropertyMetadata(
-        		(double)2.0));
+        		2.0));
 
         /// <summary>
         /// ScalePass2を取得または設定します。
@@ -95,7 +95,7 @@ namespace Quarovan.WPFLib.Effect
             typeof(double),
             typeof(ColorPencilPixelShader),
             new PropertyMetadata(
-        		(double)0.8));
+        		0.8));
 
         /// <summary>
         /// BlendLayer1を取得または設定します。
@@ -118,7 +118,7 @@ namespace Quarovan.WPFLib.Effect
             typeof(double),
             typeof(ColorPencilPixelShader),
             new PropertyMetadata(
-        		(double)0.27));
+        		0.27));
 
         /// <summary>
         /// BlendLayer2を取得または設定します。

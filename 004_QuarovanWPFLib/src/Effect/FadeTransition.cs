@@ -106,7 +106,7 @@ namespace Quarovan.WPFLib.Effect
 						// Pass 2 applies the mask inverted, pass 1 applies it as is.
 						CD3D10Wrapper.DoHLSLRender(
 								Technique,
-								(int)2,
+								2,
 								dest,
 								rcTrans,
 								poly,
@@ -117,7 +117,7 @@ namespace Quarovan.WPFLib.Effect
 					{
 						CD3D10Wrapper.DoHLSLRender(
 								Technique,
-								(int)1,
+								1,
 								dest,
 								rcTrans,
 								poly,

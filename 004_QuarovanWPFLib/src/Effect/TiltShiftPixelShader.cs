@@ -399,7 +399,7 @@ namespace Quarovan.WPFLib.Effect
 		/// <summary>
 		/// 中心位置存在
 		/// </summary>
-		public static readonly DependencyProperty CenterPositionProperty = DependencyProperty.Register("CenterPosition", typeof(double), typeof(TiltShiftPixelShader), new PropertyMetadata((double)0.5));
+		public static readonly DependencyProperty CenterPositionProperty = DependencyProperty.Register("CenterPosition", typeof(double), typeof(TiltShiftPixelShader), new PropertyMetadata(0.5));
 		#endregion
 		#region　フォーカス範囲
 		/// <summary>
@@ -413,7 +413,7 @@ namespace Quarovan.WPFLib.Effect
 		/// <summary>
 		/// フォーカス範囲
 		/// </summary>
-		public static readonly DependencyProperty FocusAreaProperty = DependencyProperty.Register("FocusArea", typeof(double), typeof(TiltShiftPixelShader), new PropertyMetadata((double)0.1));
+		public static readonly DependencyProperty FocusAreaProperty = DependencyProperty.Register("FocusArea", typeof(double), typeof(TiltShiftPixelShader), new PropertyMetadata(0.1));
 		#endregion
 		#region　ボケ範囲
 		/// <summary>
@@ -427,7 +427,7 @@ namespace Quarovan.WPFLib.Effect
 		/// <summary>
 		/// ボケ範囲存在
 		/// </summary>
-		public static readonly DependencyProperty GradAreaProperty = DependencyProperty.Register("GradArea", typeof(double), typeof(TiltShiftPixelShader), new PropertyMetadata((double)0.40));
+		public static readonly DependencyProperty GradAreaProperty = DependencyProperty.Register("GradArea", typeof(double), typeof(TiltShiftPixelShader), new PropertyMetadata(0.40));
 		#endregion
 		#region　フォーカスの角度
 		/// <summary>
@@ -455,7 +455,7 @@ namespace Quarovan.WPFLib.Effect
 		/// <summary>
 		/// 彩度存在
 		/// </summary>
-		public static readonly DependencyProperty SaturationProperty = DependencyProperty.Register("Saturation", typeof(double), typeof(TiltShiftPixelShader), new PropertyMetadata((double)2.5));
+		public static readonly DependencyProperty SaturationProperty = DependencyProperty.Register("Saturation", typeof(double), typeof(TiltShiftPixelShader), new PropertyMetadata(2.5));
 		#endregion
 		#region　左右位置
 		/// <summary>
@@ -469,7 +469,7 @@ namespace Quarovan.WPFLib.Effect
 		/// <summary>
 		/// 左右位置存在
 		/// </summary>
-		public static readonly DependencyProperty HorzPositionProperty = DependencyProperty.Register("HorzPosition", typeof(double), typeof(TiltShiftPixelShader), new PropertyMetadata((double)0.5));
+		public static readonly DependencyProperty HorzPositionProperty = DependencyProperty.Register("HorzPosition", typeof(double), typeof(TiltShiftPixelShader), new PropertyMetadata(0.5));
 		#endregion
 		#region　丸　縦横比
 		/// <summary>

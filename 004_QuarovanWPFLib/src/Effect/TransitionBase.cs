@@ -31,7 +31,7 @@ namespace Quarovan.WPFLib.Effect
 		/// </summary>
 		public static readonly DependencyProperty ProgressProperty =
 				DependencyProperty.Register("Progress", typeof(double), typeof(TransitionBase),
-				new PropertyMetadata((double)0.0));
+				new PropertyMetadata(0.0));
 
 
 

@@ -1294,7 +1294,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
 				"OutputAudioBitrate",
 				typeof(int),
 				typeof(AudioControler),
-				new PropertyMetadata((int)0));
+				new PropertyMetadata(0));
 
 		public static readonly DependencyProperty OutputBitrateProperty =
 			DependencyProperty.Register(

@@ -134,10 +134,10 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                                                                         new FrameworkPropertyMetadata(true, FrameworkPropertyMetadataOptions.AffectsRender)); 
  
             AspectHorzProperty = DependencyProperty.Register("AspectHorz", typeof(double), typeof(ChildSceneControl), 
-                                                                        new FrameworkPropertyMetadata((double)1.0, FrameworkPropertyMetadataOptions.AffectsRender)); 
+                                                                        new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.AffectsRender)); 
  
             AspectVertProperty = DependencyProperty.Register("AspectVert", typeof(double), typeof(ChildSceneControl), 
-                                                                        new FrameworkPropertyMetadata((double)1.0, FrameworkPropertyMetadataOptions.AffectsRender));
+                                                                        new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.AffectsRender));
 
             SolidAspectModeProperty = DependencyProperty.Register("SolidAspectMode", typeof(SolidAspect), typeof(ChildSceneControl),
                                                                         new FrameworkPropertyMetadata(SolidAspect.None, FrameworkPropertyMetadataOptions.AffectsRender));

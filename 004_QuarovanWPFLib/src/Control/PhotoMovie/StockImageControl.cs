@@ -740,7 +740,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
         }
         public static readonly DependencyProperty PitchProperty =
             DependencyProperty.Register("Pitch", typeof(double), typeof(StockImageControl),
-                new FrameworkPropertyMetadata((double)1.0, FrameworkPropertyMetadataOptions.AffectsRender,
+                new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.AffectsRender,
                     new PropertyChangedCallback(OnChangedPitch)));
         private static void OnChangedPitch(DependencyObject depend, DependencyPropertyChangedEventArgs args)
         {
@@ -878,7 +878,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             set { SetValue(SourceWidthProperty, value); }
         }
         public static readonly DependencyProperty SourceWidthProperty =
-            DependencyProperty.Register("SourceWidth", typeof(double), typeof(StockImageControl), new FrameworkPropertyMetadata((double)0.0));
+            DependencyProperty.Register("SourceWidth", typeof(double), typeof(StockImageControl), new FrameworkPropertyMetadata(0.0));
 
         /// <summary>
         /// ソース高さ
@@ -889,7 +889,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             set { SetValue(SourceHeightProperty, value); }
         }
         public static readonly DependencyProperty SourceHeightProperty =
-            DependencyProperty.Register("SourceHeight", typeof(double), typeof(StockImageControl), new FrameworkPropertyMetadata((double)0.0));
+            DependencyProperty.Register("SourceHeight", typeof(double), typeof(StockImageControl), new FrameworkPropertyMetadata(0.0));
 
         /// <summary>
         /// ソース読み込み中
@@ -912,7 +912,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             set { SetValue(SourceFramerateProperty, value); }
         }
         public static readonly DependencyProperty SourceFramerateProperty =
-            DependencyProperty.Register("SourceFramerate", typeof(double), typeof(StockImageControl), new FrameworkPropertyMetadata((double)0.0));
+            DependencyProperty.Register("SourceFramerate", typeof(double), typeof(StockImageControl), new FrameworkPropertyMetadata(0.0));
 
         /// <summary>
         /// ソース出力形式

@@ -395,7 +395,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
 
         public static readonly DependencyProperty SourceProperty = DependencyProperty.Register(
             "Source", typeof(string), typeof(ImageControl),
-            new FrameworkPropertyMetadata((string)"",
+            new FrameworkPropertyMetadata("",
                 FrameworkPropertyMetadataOptions.AffectsRender, OnChangedSource));
 
         public static readonly DependencyProperty BeginPositionProperty = DependencyProperty.Register(
@@ -405,7 +405,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
 
         public static readonly DependencyProperty PitchProperty = DependencyProperty.Register(
             "Pitch", typeof(double), typeof(ImageControl),
-            new FrameworkPropertyMetadata((double)1.0,
+            new FrameworkPropertyMetadata(1.0,
                 FrameworkPropertyMetadataOptions.AffectsRender, OnChangedPitch));
 
         public static readonly DependencyProperty BeginTimeProperty = DependencyProperty.Register(
@@ -438,10 +438,10 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                         new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender, OnChangedImageVariable));
 
         public static readonly DependencyProperty LayoutWidthProperty = DependencyProperty.Register(
-            "LayoutWidth", typeof(double), typeof(ImageControl), new FrameworkPropertyMetadata((double)0.0, FrameworkPropertyMetadataOptions.AffectsRender));
+            "LayoutWidth", typeof(double), typeof(ImageControl), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.AffectsRender));
 
         public static readonly DependencyProperty LayoutHeigihtProperty = DependencyProperty.Register(
-            "LayoutHeight", typeof(double), typeof(ImageControl), new FrameworkPropertyMetadata((double)0.0, FrameworkPropertyMetadataOptions.AffectsRender));
+            "LayoutHeight", typeof(double), typeof(ImageControl), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.AffectsRender));
 
         public static readonly DependencyProperty ImageRenderRectProperty = DependencyProperty.Register(
             "ImageRenderRect", typeof(Rect), typeof(ImageControl), new FrameworkPropertyMetadata(default(Rect)));
