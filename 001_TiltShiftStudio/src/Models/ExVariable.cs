@@ -25,7 +25,7 @@ namespace TiltShiftStudio.Models
 		{
 			// The cast through object unboxes, so TargetObject must hold a boxed long; a boxed int
 			// would throw InvalidCastException here.
-			get { return (long)(object)_endposition.TargetObject; }
+			get { return (long)_endposition.TargetObject; }
 			set { _endposition.TargetObject = value; }
 		}
 
@@ -50,7 +50,7 @@ namespace TiltShiftStudio.Models
 		public long EndPosition
 		{
 			// Same unboxing rule as the image variable: the stored value must be a boxed long.
-			get { return (long)(object)_endposition.TargetObject; }
+			get { return (long)_endposition.TargetObject; }
 			set { _endposition.TargetObject = value; }
 		}
 
@@ -74,7 +74,7 @@ namespace TiltShiftStudio.Models
 
 		public long EndPosition
 		{
-			get { return (long)(object)_endposition.TargetObject; }
+			get { return (long)_endposition.TargetObject; }
 			set { _endposition.TargetObject = value; }
 		}
 

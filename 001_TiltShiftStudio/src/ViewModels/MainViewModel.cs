@@ -81,12 +81,12 @@ namespace TiltShiftStudio.ViewModels
             {
                 if ((exception.Code == 0) && (exception.ExtCode == 1000))
                 {
-                    (new AlertWindow(Application.Current.MainWindow, ((Exception)exception).Message, TiltShiftStudio.Properties.Resources.Alert_InitD3DError + "\n" + message)).ShowDialog();
+                    (new AlertWindow(Application.Current.MainWindow, exception.Message, TiltShiftStudio.Properties.Resources.Alert_InitD3DError + "\n" + message)).ShowDialog();
                     Application.Current.Shutdown();
                 }
                 else
                 {
-                    (new AlertWindow(Application.Current.MainWindow, ((Exception)exception).Message, message)).ShowDialog();
+                    (new AlertWindow(Application.Current.MainWindow, exception.Message, message)).ShowDialog();
                 }
                 return false;
             }

@@ -314,8 +314,8 @@ namespace Quarovan.WPFLib.AppHandler
                 return;
             }
             var tmp = this.Context.CreateStockObject(key);
-            this.Transition = TransitionElement.Create(tmp, this.Context) as TransitionElement;
-            this.TransitionPattern = TransitionPackElement.Create(tmp, this.Context) as TransitionPackElement;
+            this.Transition = TransitionElement.Create(tmp, this.Context);
+            this.TransitionPattern = TransitionPackElement.Create(tmp, this.Context);
         }
 
         /// <summary>
@@ -323,8 +323,8 @@ namespace Quarovan.WPFLib.AppHandler
         /// </summary>
         protected void AttachTransition()
         {
-            this.Transition = TransitionElement.Create(this.SceneHandler.Transition, this.Context) as TransitionElement;
-            this.TransitionPattern = TransitionPackElement.Create(this.SceneHandler.TransitionPattern, this.Context) as TransitionPackElement;
+            this.Transition = TransitionElement.Create(this.SceneHandler.Transition, this.Context);
+            this.TransitionPattern = TransitionPackElement.Create(this.SceneHandler.TransitionPattern, this.Context);
         }
 
         /// <summary>

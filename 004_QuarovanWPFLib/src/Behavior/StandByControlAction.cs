@@ -28,9 +28,8 @@ namespace Quarovan.WPFLib.Behavior
             InteractionRequestedEventArgs args = (InteractionRequestedEventArgs)parameter;
             Confirmation confirmation = (Confirmation)args.Context;
 
-            // Confirmation derives from Notification, so this cast does not fail for a non-null
-            // confirmation.
-            Notification notification = confirmation as Notification;
+            // Confirmation derives from Notification, so this is the same object.
+            Notification notification = confirmation;
             // Content must be a StandByControlParam; anything else skips the call but the request
             // is still confirmed below.
             if (notification.Content is StandByControlParam && this.AssociatedObject != null)

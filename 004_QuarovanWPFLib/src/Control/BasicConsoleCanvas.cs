@@ -400,7 +400,7 @@ namespace Quarovan.WPFLib.Control
         }
         public object SinkWriter
         {
-            get { return (object)GetValue(SinkWriterProperty); }
+            get { return GetValue(SinkWriterProperty); }
             set { SetValue(SinkWriterProperty, value); }
         }
         public double RenderAspect

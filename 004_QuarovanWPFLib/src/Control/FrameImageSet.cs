@@ -349,7 +349,7 @@ namespace Quarovan.WPFLib.Control
             }
             // 必要な比率を算出する
 
-            var rendersize = (Size)rendertarget.GetRenderingSize(rc2, mat);
+            var rendersize = rendertarget.GetRenderingSize(rc2, mat);
             rendersize = SizeCalculator.AdjustSize(rendersize, 2048);
             if (rendersize.Width < 2 || rendersize.Height < 2) {
                 return;
@@ -460,7 +460,7 @@ namespace Quarovan.WPFLib.Control
             rcSelf.Y = rc.Y - height + ofstop;
             rcSelf.Width = (rc.Right + width2 - ofsleft2) - rcSelf.X;
             rcSelf.Height = (rc.Bottom + height2 - ofstop2) - rcSelf.Y;
-            var rendersize = (Size)rendertarget.GetRenderingSize(rcSelf, mat);
+            var rendersize = rendertarget.GetRenderingSize(rcSelf, mat);
             rendersize = SizeCalculator.AdjustSize(rendersize, 2048);
             // Below 2 pixels on either side the method returns before any texture is created.
             if (rendersize.Width < 2 || rendersize.Height < 2) {
@@ -763,7 +763,7 @@ namespace Quarovan.WPFLib.Control
                 wspace = 0;
             }
             try {
-                var res = (Size)rendertarget.GetSize();
+                var res = rendertarget.GetSize();
                 // aspect is Width / Height, so a normalized width times aspect is the same length
                 // as a normalized height.
                 var aspect = res.Width / res.Height;
@@ -890,7 +890,7 @@ namespace Quarovan.WPFLib.Control
             if (tex == null) {
                 throw new ResourceException(BasicErrorCode.VideoSourceWrong, "File Not Found " + param.Source, GetType());
             }
-            var size = (Size)tex.GetSize();
+            var size = tex.GetSize();
             SourceWidth = size.Width;
             SourceHeight = size.Height;    // ピクセル数として保存しておく
             // Cell fractions divide by the source size, so an empty image is rejected here.
@@ -1054,7 +1054,7 @@ namespace Quarovan.WPFLib.Control
             if (tex == null) {
                 throw new ResourceException(BasicErrorCode.VideoSourceWrong, "File Not Found " + param.Source, GetType());
             }
-            var size = (Size)tex.GetSize();
+            var size = tex.GetSize();
             SourceWidth = size.Width;
             SourceHeight = size.Height;    // ピクセル数として保存しておく
             if (SourceWidth == 0 || SourceHeight == 0) {

@@ -128,7 +128,7 @@ namespace Quarovan.WPFLib.Effect
                     // The mask surface size is the destination size scaled by the polygon's 2D
                     // extent. For example, a 1000x500 dest and a 0.5x0.5 poly extent give 500x250,
                     // which AdjustSize then limits by 2048.
-                    Size sz = (Size)dest.GetSize();
+                    Size sz = dest.GetSize();
                     Size length = PolyCalculator.CalcPolyLength2D(poly, sz);
                     sz.Width *= length.Width;
                     sz.Height *= length.Height;

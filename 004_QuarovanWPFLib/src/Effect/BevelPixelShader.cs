@@ -63,7 +63,7 @@ namespace Quarovan.WPFLib.Effect
             {
                 SrcTexture.Set(src);
 
-                Size szSrc = (Size)src.GetSize();
+                Size szSrc = src.GetSize();
                 // The light direction as a unit vector, e.g. Degree 0.875 gives (0.71, -0.71).
                 double rad = this.Degree * 2.0 * Math.PI;
                 this._light_x.Set(Math.Cos(rad));

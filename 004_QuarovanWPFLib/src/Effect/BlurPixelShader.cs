@@ -189,7 +189,7 @@ namespace Quarovan.WPFLib.Effect
                 destpoly = new CD3DSquarePoly();
                 rect = new Rect(0, 0, 1, 1);
                 destpoly.Normalize();
-                texsize = (Size)src.GetSize();
+                texsize = src.GetSize();
             }
             // マスクありの場合
             double[] w;
@@ -237,7 +237,7 @@ namespace Quarovan.WPFLib.Effect
                     {
                         while (true)
                         {
-                            texsize = (Size)srctex2.GetSize();
+                            texsize = srctex2.GetSize();
                             // ss2 is recomputed from the current level height. The loop runs while
                             // it is above 1, so each halving roughly halves ss2. For height 1080,
                             // Scale 4 and ScaleVert 1, ss2 is about 3.1.
@@ -354,7 +354,7 @@ namespace Quarovan.WPFLib.Effect
                 }
                 // The mask binding is cleared so the next render without a mask does not sample
                 // it.
-                MaskTexture.Set((DesignTexture)null);
+                MaskTexture.Set(null);
             }
 
             return rendT2;
@@ -390,7 +390,7 @@ namespace Quarovan.WPFLib.Effect
                     destpoly = new CD3DSquarePoly();
                     rect = new Rect(0, 0, 1, 1);
                     destpoly.Normalize();
-                    texsize = (Size)src.GetSize();
+                    texsize = src.GetSize();
                 }
                 // マスクなしの場合
                 double[] w;
@@ -436,7 +436,7 @@ namespace Quarovan.WPFLib.Effect
                                         {
                                             tex1.CreateFloatingTexture(D3DTextureType.RenderTarget, (int)((szInter.Width) / (s / 2.0f)), (int)((szInter.Height) / (s / 2.0f)));
                                         }
-                                        szinter2 = (Size)tex1.GetSize();
+                                        szinter2 = tex1.GetSize();
                                     }
                                     {
                                         var texb = TextureBltPixelShader.Create();
@@ -520,8 +520,8 @@ namespace Quarovan.WPFLib.Effect
                 }
                 finally
                 {
-                    OriginalTexture.Set((DesignTexture)null);
-                    MaskTexture.Set((DesignTexture)null);
+                    OriginalTexture.Set(null);
+                    MaskTexture.Set(null);
                     tex.Dispose();
                 }
                 return rendT2;

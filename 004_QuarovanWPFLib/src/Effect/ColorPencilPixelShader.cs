@@ -191,7 +191,7 @@ namespace Quarovan.WPFLib.Effect
                 CD3DSquarePoly poly1 = new CD3DSquarePoly();
                 Rect rcSrc2 = new Rect(0, 0, 1, 1);
                 poly1.Normalize();
-                Size sz = (Size)src.GetSize();
+                Size sz = src.GetSize();
                 SrcTexture.Set(src);
                 _scalepass1.Set(ScalePass1);
                 _scalepass2.Set(ScalePass2);

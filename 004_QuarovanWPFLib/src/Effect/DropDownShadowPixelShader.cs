@@ -189,7 +189,7 @@ namespace Quarovan.WPFLib.Effect
             try
             {
                 if (src == null) { throw new PhotoMovieException(BasicErrorCode.REFERENCE_ERROR, "src", this.GetType()); }
-                Size srcsz = (Size)src.GetSize();
+                Size srcsz = src.GetSize();
                 // This full-surface polygon is used for the intermediate passes; only the final
                 // composite uses the caller's poly.
                 CD3DSquarePoly rect = new CD3DSquarePoly();
@@ -265,7 +265,7 @@ namespace Quarovan.WPFLib.Effect
                                 // reduced, so the reduction works on the rcSrc region only.
                                 tb.TextureCopy(src, full, rcSrc, rect);
 
-                                Size reducesize = (Size)reduce.GetSize();
+                                Size reducesize = reduce.GetSize();
                                 reducepixelshader.RenderReduce(full, reduce, rect, false);
 
                                 SrcTexture.Set(reduce);

@@ -173,7 +173,7 @@ namespace Quarovan.WPFLib.Effect
                  * Scale adjust.
                  */
                 double scale;
-                Size szSrc = (Size)src.GetSize();
+                Size szSrc = src.GetSize();
 
                 SrcTexture.Set(src);
                 expandReducePixelShader = ExpandReducePixelShader.Create();

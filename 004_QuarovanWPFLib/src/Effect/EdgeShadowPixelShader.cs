@@ -142,7 +142,7 @@ namespace Quarovan.WPFLib.Effect
             try
             {
                 SrcTexture.Set(src);
-                Size SrcSize = (Size)src.GetSize();
+                Size SrcSize = src.GetSize();
 
                 // AspectBySource true sends 1:1 to the shader. Otherwise the shorter side is
                 // scaled by the aspect ratio; for example, 800x400 gives x = 1 and y = 0.5.

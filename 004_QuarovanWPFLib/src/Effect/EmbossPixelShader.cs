@@ -88,7 +88,7 @@ namespace Quarovan.WPFLib.Effect
             {
                 SrcTexture.Set(src);
 
-                Size szSrc = (Size)src.GetSize();
+                Size szSrc = src.GetSize();
                 double width = 1.0;
 
                 this._res_x.Set(1.0);

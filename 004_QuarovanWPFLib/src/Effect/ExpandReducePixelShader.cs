@@ -73,14 +73,14 @@ namespace Quarovan.WPFLib.Effect
         {
             EffectBase.AttachResource("WPFLibCS.PixelShader.ExpandReduce.ps", EffectBody);
             Technique = EffectBody.GetTechnique("BasicTech");
-            SrcTexture = (CD3D10EffectResourceVar)EffectBody.GetResourceVar("g_texture");
+            SrcTexture = EffectBody.GetResourceVar("g_texture");
             _res_x = EffectBody.GetScalarValueVar("g_src_res_x");
             _res_y = EffectBody.GetScalarValueVar("g_src_res_y");
             _count_x = EffectBody.GetScalarValueVar("g_src_count_x");
             _count_y = EffectBody.GetScalarValueVar("g_src_count_y");
             _rate_x = EffectBody.GetScalarValueVar("g_rate_x");
             _rate_y = EffectBody.GetScalarValueVar("g_rate_y");
-            _blendtexture = (CD3D10EffectResourceVar)EffectBody.GetResourceVar("g_blendtexture");
+            _blendtexture = EffectBody.GetResourceVar("g_blendtexture");
             _blendlevel = EffectBody.GetScalarValueVar("g_blendlevel");
             _dest_res_x = EffectBody.GetScalarValueVar("g_dest_res_x");
             _dest_res_y = EffectBody.GetScalarValueVar("g_dest_res_y");

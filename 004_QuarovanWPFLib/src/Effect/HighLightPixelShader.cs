@@ -199,7 +199,7 @@ namespace Quarovan.WPFLib.Effect
                 CD3DSquarePoly poly1 = new CD3DSquarePoly();
                 Rect rcSrc2 = new Rect(0, 0, 1, 1);
                 poly1.Normalize();
-                Size sz = (Size)src.GetSize();
+                Size sz = src.GetSize();
                 this.SrcTexture.Set(src);
                 _basetexture.Set(src);
                 _blendlevel.Set(this.BlendLevel);
@@ -268,7 +268,7 @@ namespace Quarovan.WPFLib.Effect
                                     }
                                     // The sizes actually created are read back because the casts
                                     // to int truncate.
-                                    Size new_sz = (Size)new_src.GetSize();
+                                    Size new_sz = new_src.GetSize();
                                     //src->new_src
                                     reduce_pix.RenderReduce(src, new_src, poly1, false);
                                     new_src_highlight.CreateFloatingTexture(D3DTextureType.ScreenTexture,

@@ -133,7 +133,7 @@ namespace Quarovan.WPFLib.Effect
                 Rect rcSrc2 = new Rect(0, 0, 1, 1);
                 poly1.Normalize();
 
-                Size sz = (Size)src.GetSize();
+                Size sz = src.GetSize();
 
                 weights = CalcWeight();
 

@@ -125,7 +125,7 @@ namespace Quarovan.WPFLib.Effect
 
 					drawPoly.Normalize();
 
-					Size sz = (Size)src.GetSize();
+					Size sz = src.GetSize();
 					double[] weight = CalcWeight();
 					Gaussian.Set(weight);
 
@@ -178,7 +178,7 @@ namespace Quarovan.WPFLib.Effect
 													);
 											}
 
-											Size sz2 = (Size)dstData.GetSize();
+											Size sz2 = dstData.GetSize();
 
 											// src is reduced directly here, without first being
 											// cropped to rcSrc, and the first pass below still

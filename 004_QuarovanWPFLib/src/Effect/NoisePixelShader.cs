@@ -105,8 +105,8 @@ namespace Quarovan.WPFLib.Effect
                 {
                     // The noise pattern comes from the shared EffectBase.NoiseTexture; a private
                     // copy is rendered from it on every call.
-                    Size szNoise = (Size)EffectBase.NoiseTexture.GetSize();
-                    Size szSrc = (Size)src.GetSize();
+                    Size szNoise = EffectBase.NoiseTexture.GetSize();
+                    Size szSrc = src.GetSize();
                     CD3DSquarePoly texpoly = new CD3DSquarePoly();
 
                     texpoly.Normalize();

@@ -103,7 +103,7 @@ namespace Quarovan.WPFLib.Effect
 				{
 					try
 					{
-						szSrc = (Size)src.GetSize();
+						szSrc = src.GetSize();
 						if (CheckReduce(szSrc))
 						{
 							if (szSrc.Width > szSrc.Height)

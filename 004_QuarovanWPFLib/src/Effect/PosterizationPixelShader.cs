@@ -133,7 +133,7 @@ namespace Quarovan.WPFLib.Effect
 
 			try
 			{
-				Size szSrc = (Size)src.GetSize();
+				Size szSrc = src.GetSize();
 				CD3DSquarePoly p = new CD3DSquarePoly();
 				// Smoothing passes cover the whole unit rectangle with a normalized poly,
 				// independent of rcSrc and poly, which apply only to the final pass.

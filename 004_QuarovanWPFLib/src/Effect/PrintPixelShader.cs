@@ -105,7 +105,7 @@ namespace Quarovan.WPFLib.Effect
 
             try
             {
-                Size sz = (Size)src.GetSize();
+                Size sz = src.GetSize();
 
                 DesignTexture destdata = new DesignTexture();
                 CD3DSquarePoly drawPoly = new CD3DSquarePoly();

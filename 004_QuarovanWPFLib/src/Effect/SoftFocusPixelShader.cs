@@ -93,7 +93,7 @@ namespace Quarovan.WPFLib.Effect
 
 					drawPoly.Normalize();
 
-					Size sz = (Size)src.GetSize();
+					Size sz = src.GetSize();
 					double[] weight = CalcWeight();
 					Gaussian.Set(weight);
 
@@ -146,7 +146,7 @@ namespace Quarovan.WPFLib.Effect
 												(int)(szInter.Width / (scale / 2.0)), (int)(szInter.Height / (scale / 2.0))
 												);
 										}
-										Size sz2 = (Size)dstData.GetSize();
+										Size sz2 = dstData.GetSize();
 										TextureBltPixelShader blt = TextureBltPixelShader.Create();
 
 										texture.CreateFloatingTexture(

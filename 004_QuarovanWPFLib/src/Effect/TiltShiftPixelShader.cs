@@ -105,7 +105,7 @@ namespace Quarovan.WPFLib.Effect
 				if (poly == null)
 					throw new PhotoMovieException(BasicErrorCode.定義外, "poly", this.GetType());
 
-				Size szSrc = (Size)src.GetSize();
+				Size szSrc = src.GetSize();
 				// The shader receives one texel's size in normalized coordinates. For example, a
 				// 2000 pixel wide source gives 0.0005.
 				_res_x.Set(1.0 / szSrc.Width);
@@ -217,7 +217,7 @@ namespace Quarovan.WPFLib.Effect
 										reducetex3.CreateFloatingTexture(D3DTextureType.MemoryResource, (int)szIterate.Width, (int)szIterate.Height);
 
 										SrcTexture.Set(reducetex);
-										Size szRed = (Size)reducetex.GetSize();
+										Size szRed = reducetex.GetSize();
 										_res_x.Set(1.0 / szRed.Width);
 										_res_y.Set(1.0 / szRed.Height);
 

@@ -200,7 +200,7 @@ namespace Quarovan.WPFLib.Effect
                     destpoly = new CD3DSquarePoly();
                     rect = new Rect(0, 0, 1, 1);
                     destpoly.Normalize();
-                    texsize = (Size)src.GetSize();
+                    texsize = src.GetSize();
                 }
                 double s;
                 {
@@ -253,7 +253,7 @@ namespace Quarovan.WPFLib.Effect
                                         {
                                             tex1.CreateFloatingTexture(D3DTextureType.RenderTarget, (int)((texsize.Width) / (s / 2.0)), (int)((texsize.Height) / (s / 2.0)));
                                         }
-                                        var szinter2 = (Size)tex1.GetSize();
+                                        var szinter2 = tex1.GetSize();
                                         // The reduction reads all of src. The first blur pass then
                                         // samples rcSrc from the reduced copy.
                                         rd.RenderReduce(src, tex1, destpoly, false);
@@ -361,7 +361,7 @@ namespace Quarovan.WPFLib.Effect
                         // The blend texture is cleared here. The reduced path blends through
                         // RenderExpandBlend, and the full-size path sets tex0 again before
                         // technique 2.
-                        _blendtexture.Set((DesignTexture)null);
+                        _blendtexture.Set(null);
                         _blendlevel.Set(BlendLevel2);
                     }
                     skip = Math.Max(texsize.Height, texsize.Width) / ReduceSize;
@@ -392,7 +392,7 @@ namespace Quarovan.WPFLib.Effect
                                         {
                                             tex1.CreateFloatingTexture(D3DTextureType.RenderTarget, (int)((texsize.Width) / (s / 2.0)), (int)((texsize.Height) / (s / 2.0)));
                                         }
-                                        var szinter2 = (Size)tex1.GetSize();
+                                        var szinter2 = tex1.GetSize();
 
                                         rd.RenderReduce(src, tex1, destpoly, false);
                                         // src is released only after its last read, which is the
@@ -471,7 +471,7 @@ namespace Quarovan.WPFLib.Effect
                 {
                     // The blend binding is always cleared so that no texture stays attached to the
                     // effect after rendering.
-                    _blendtexture.Set((DesignTexture)null);
+                    _blendtexture.Set(null);
                 }
             }
             finally

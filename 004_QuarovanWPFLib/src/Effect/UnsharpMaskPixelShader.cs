@@ -252,7 +252,7 @@ namespace Quarovan.WPFLib.Effect
                     ret_dest.Dispose();
                 // Unbinds the base texture on every exit, so the effect does not keep a reference
                 // to the source.
-                _basetexture.Set((DesignTexture)null);
+                _basetexture.Set(null);
             }
         }
 

@@ -72,7 +72,7 @@ namespace Quarovan.WPFLib.Effect
 			{
 				SrcTexture.Set(src);
 
-				Size szSrc = (Size)src.GetSize();
+				Size szSrc = src.GetSize();
 
 				// When AspectBySource is set, the source size is ignored and Aspect is passed as
 				// is.

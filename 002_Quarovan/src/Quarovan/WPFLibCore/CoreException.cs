@@ -50,8 +50,8 @@ namespace Quarovan.WPFLibCore
             targetclass2 = new string(targetclass);
             // The message is the enum member name, or the number as text if code has no named
             // member.
-            string message = ((CoreErrorCode)code).ToString();
-            throw new CoreException(code, (Int32)hr, append2, message, targetclass2, errorid);
+            string message = code.ToString();
+            throw new CoreException(code, hr, append2, message, targetclass2, errorid);
         }
         /// <summary>
         /// pParam is added to the append text after a line break.
@@ -59,8 +59,8 @@ namespace Quarovan.WPFLibCore
         public static unsafe void ThrowExceptionReal(CoreErrorCode code, char* append, char* targetclass, char* pParam, int hr, int errorid)
         {
             string append2 = new string(append) + "\r\n" + new string(pParam);
-            string message = ((CoreErrorCode)code).ToString();
-            throw new CoreException(code, (Int32)hr, append2, message, new string(targetclass), errorid);
+            string message = code.ToString();
+            throw new CoreException(code, hr, append2, message, new string(targetclass), errorid);
         }
         /// <summary>
         /// The system text for an HRESULT or Win32 error code; 0 gives an empty string.
@@ -113,14 +113,14 @@ namespace Quarovan.WPFLibCore
             string targetclass2;
             string append2 = new string(append);
             targetclass2 = new string(targetclass);
-            string message = ((CoreErrorCode)code).ToString();
-            throw new CoreResourceException(code, (Int32)hr, append2, message, targetclass2, errorid);
+            string message = code.ToString();
+            throw new CoreResourceException(code, hr, append2, message, targetclass2, errorid);
         }
         public static unsafe void ThrowExceptionReal(CoreErrorCode code, char* append, char* targetclass, char* pParam, int hr, int errorid)
         {
             string append2 = new string(append) + "\r\n" + new string(pParam);
-            string message = ((CoreErrorCode)code).ToString();
-            throw new CoreResourceException(code, (Int32)hr, append2, message, new string(targetclass), errorid);
+            string message = code.ToString();
+            throw new CoreResourceException(code, hr, append2, message, new string(targetclass), errorid);
         }
     }
     #endregion

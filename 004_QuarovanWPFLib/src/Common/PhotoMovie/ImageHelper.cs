@@ -39,8 +39,8 @@ namespace Quarovan.WPFLib.Common.PhotoMovie
             }
 
             var ret = new DesignTexture();
-            Size ssize = (Size)src.GetSize();
-            Size dsize = (Size)rendertarget.GetRenderingSize(
+            Size ssize = src.GetSize();
+            Size dsize = rendertarget.GetRenderingSize(
                 new Rect(0, 0, 1, 1), mat);
             // Clamping to at least 4 pixels keeps the ratios below finite when the drawn area is
             // tiny or zero.

@@ -238,11 +238,11 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                 double templength = tempath.GetLength(rendertarget, temp_matrix);
                 PositionGetter temp_pos = new PositionGetter();
                 tempath.GetPoint(rendertarget, temp_matrix, BeginPos * templength, templength / 1024 / 2, temp_pos);
-                begin = (Point)temp_pos.Pos;
+                begin = temp_pos.Pos;
                 begin.X /= 1024;
                 begin.Y /= 1024;
                 tempath.GetPoint(rendertarget, temp_matrix, EndPos * templength, templength / 1024 / 2, temp_pos);
-                end = (Point)temp_pos.Pos;
+                end = temp_pos.Pos;
                 end.X /= 1024;
                 end.Y /= 1024;
 

@@ -1071,7 +1071,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
 				ct.Dispose();
 			}
 			AudioContexts.Clear();
-			AddContext(AudioElements as IList);
+			AddContext(AudioElements);
 
 			ReCreateAudioPlayer(0);
 		}

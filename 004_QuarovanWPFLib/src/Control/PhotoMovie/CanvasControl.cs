@@ -331,7 +331,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
 
             CSEngineLogger.Logging("Enter / CanvasControl::DoRender");
             //Calc Size
-            Size rendertargetsize = (Size)rendertarget.GetSize();
+            Size rendertargetsize = rendertarget.GetSize();
 
             try 
             {
@@ -473,7 +473,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
 
                                 rc = new Rect(0, 0, Width, Height);
                                 var offscreenrendersize =
-                                    (Size)rendertarget.GetRenderingSize(rc, childmat);
+                                    rendertarget.GetRenderingSize(rc, childmat);
 
                                 // The offscreen size is passed through AdjustSize with 4096, so a
                                 // large on-screen canvas does not ask for an arbitrarily large
@@ -552,7 +552,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
         private DesignTexture DrawToTexture(CD2DRenderTarget rendertarget, DesignMatrix4x4 matrix)
         {
             DesignTexture result = null;
-            Size surfacesize = (Size)rendertarget.GetSize();
+            Size surfacesize = rendertarget.GetSize();
 
             //オフスクリーンサーフェースを用意
             DesignTexture effectedSurface = null;

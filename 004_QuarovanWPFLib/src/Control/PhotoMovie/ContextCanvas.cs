@@ -1747,14 +1747,14 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                                     ObjectCreator.CreateControl(meta.TargetControl);
                                 newobj.Parent = this;
                                 newobj.DataContext = curr;
-                                SceneChildren.Add(newobj as IChildControlBase);
+                                SceneChildren.Add(newobj);
                                 ChildElementHash.Add(curr.HashKey, newobj);
                             }
                             else
                             {
                                 oldhash.Remove(curr.HashKey);
                                 sceneobj.Parent = this;
-                                SceneChildren.Add(sceneobj as IChildControlBase);
+                                SceneChildren.Add(sceneobj);
                                 ChildElementHash.Add(curr.HashKey, sceneobj);
                             }
                         }
@@ -1819,7 +1819,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                             scene.Parent = this;
                             scene.DataContext = curr;
                             ChildElementHash.Add(curr.HashKey, scene);
-                            SceneChildren.Add(scene as IChildControlBase);
+                            SceneChildren.Add(scene);
                         }
                         else
                         {
@@ -1828,7 +1828,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                             if (sceneobj != null)
                             {
                                 sceneobj.Parent = this;
-                                SceneChildren.Add(sceneobj as IChildControlBase);
+                                SceneChildren.Add(sceneobj);
                             }
                             else
                             {
@@ -2079,7 +2079,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                                 ObjectCreator.CreateControl(meta.TargetControl);
                             newobj.Parent = this;
                             newobj.DataContext = curr;
-                            TextLayerChildren.Add(newobj as IChildControlBase);
+                            TextLayerChildren.Add(newobj);
                             TextLayerElementHash.Add(curr.HashKey, newobj);
                         }
                         catch (CommonException e)
@@ -2128,7 +2128,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                             scene.Parent = this;
                             scene.DataContext = curr;
                             TextLayerElementHash.Add(curr.HashKey, scene);
-                            TextLayerChildren.Add(scene as IChildControlBase);
+                            TextLayerChildren.Add(scene);
                         }
                         else
                         {
@@ -2137,7 +2137,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                             if (sceneobj != null)
                             {
                                 sceneobj.Parent = this;
-                                TextLayerChildren.Add(sceneobj as IChildControlBase);
+                                TextLayerChildren.Add(sceneobj);
                             }
                             else
                             {

@@ -215,7 +215,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie {
                     // Video uses the cache's source size; a stock image uses its texture size.
                     sourceSize = VideoCache.GetSourceSize();
                 } else {
-                    sourceSize = (Size)source.GetSize();
+                    sourceSize = source.GetSize();
                 }
                 // SourceTrimming is held as fractions cut from each edge. For Left 0.1 and Right
                 // 0.2 the trim rect has X 0.1 and Width 0.7.
@@ -231,7 +231,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie {
                 }
                 double aspect = sourceaspect / CalcLogicalAspect();
                 Rect actualSize = new Rect(0, 0, LayoutWidth, LayoutHeight);
-                Size size2 = (Size)rendertarget.GetRenderingSize(actualSize, matrix);
+                Size size2 = rendertarget.GetRenderingSize(actualSize, matrix);
                 // This replaces the aspect from the previous line with the on-screen pixel ratio
                 // of the layout divided by its logical ratio. For a 1920x1080 result over a 1x1
                 // layout, aspect is about 1.78.
@@ -351,15 +351,15 @@ namespace Quarovan.WPFLib.Control.PhotoMovie {
                 Size refSize;
                 Size renderTempSize;
                 if (ClipImage) {
-                    refSize = (Size)rendertarget.GetRenderingSize(actualSize, matrix);
-                    renderTempSize = (Size)rendertarget.GetRenderingSize(actualSize, imageoriginal);
+                    refSize = rendertarget.GetRenderingSize(actualSize, matrix);
+                    renderTempSize = rendertarget.GetRenderingSize(actualSize, imageoriginal);
                 } else {
                     if (ParentClipImage) {
-                        refSize = (Size)rendertarget.GetRenderingSize(renderingarea, matrix);
-                        renderTempSize = (Size)rendertarget.GetRenderingSize(renderingarea, imageoriginal);
+                        refSize = rendertarget.GetRenderingSize(renderingarea, matrix);
+                        renderTempSize = rendertarget.GetRenderingSize(renderingarea, imageoriginal);
                     } else {
-                        refSize = (Size)rendertarget.GetRenderingSize(actualSize, matrix);
-                        renderTempSize = (Size)rendertarget.GetRenderingSize(actualSize, imageoriginal);
+                        refSize = rendertarget.GetRenderingSize(actualSize, matrix);
+                        renderTempSize = rendertarget.GetRenderingSize(actualSize, imageoriginal);
                     }
                 }
                 refSize = DesignLayout.AdjustRenderingSize(renderTempSize, refSize);
@@ -506,7 +506,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie {
             }
             try {
                 if (ShaderResultCalc.IsShaderEffective(sr)) {
-                    Size actualSize = (Size)source.GetSize();
+                    Size actualSize = source.GetSize();
                     Rect readRect = new Rect(0, 0, 1, 1);
                     Rect drawRect = new Rect(0, 0, 1, 1);
                     DesignMatrix4x4 identity = new DesignMatrix4x4();

@@ -107,7 +107,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
         {
             // The target size is cached before the Active check, so GetBaseRenderSize reflects the
             // last target even for an inactive scene.
-            _nearestRenderSize = (Size)rendertarget.GetSize();
+            _nearestRenderSize = rendertarget.GetSize();
             if(!Active)
                 return;
 
@@ -167,7 +167,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             if (Common.ShaderResultCalc.IsShaderEffective(ret))
             {
                 Rect _unitRect = new Rect(0.0, 0.0, 1.0, 1.0);
-                Size sz = (Size)rendertarget.GetSize();
+                Size sz = rendertarget.GetSize();
                 WPFLibCore.DesignTexture texture = null;
                 WPFLibCore.CD2DRenderTarget subrendertarget = null;
                 Common.DesignColor bgColor = new Common.DesignColor() { Red = 1.0, Green = 1.0, Blue = 1.0, Alpha = 0.0 };

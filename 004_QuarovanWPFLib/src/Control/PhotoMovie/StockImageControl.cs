@@ -221,7 +221,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                     if (reftexture != null)
                     {
                         var wsz = VideoCache.GetSourceSize();
-                        sz = (Size)reftexture.GetSize();
+                        sz = reftexture.GetSize();
                         // Width is rebuilt from height and the source aspect ratio, because the
                         // delivered frame may not match it. Example: a 480x360 frame from a
                         // 1920x1080 source gives width 360*1920/1080 = 640.
@@ -242,7 +242,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                         {
                             reftexture = new DesignTexture();
                             reftexture.Attach(ctl.StockTexture.TextureType, ctl.StockTexture.Texture);
-                            sz = (Size)reftexture.GetSize();
+                            sz = reftexture.GetSize();
                         }
                         else
                         {
@@ -492,7 +492,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
             {
                 // プレビュー画像は大きげで使い勝手が悪いようだ
                 var wsz = VideoCache.GetSourceSize();
-                sz = (Size)tex2.GetSize();
+                sz = tex2.GetSize();
                 // 幅優先なため高さを縮める
                 sz.Width = sz.Height * wsz.Width / wsz.Height;
                 

@@ -478,7 +478,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie {
                 if (!rectarray[0].IsEmpty && rectarray[0].Width > 0 && rectarray[0].Height > 0) {
                     using (var cache = new DesignTexture())
                     using (var cachert = new CD2DRenderTarget()) {
-                        var size = (Size)rendertarget.GetSize();
+                        var size = rendertarget.GetSize();
                         cache.CreateTexture(D3DTextureType.A8R8G8B8, (int)size.Width, (int)size.Height);
                         cachert.CreateRenderTarget(cache);
                         cachert.ClearScreen(new DesignColor() { Red = 0, Green = 0, Blue = 0, Alpha = 0 });
@@ -591,7 +591,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie {
                 rendertarget.FlushRenderTarget();
                 texsurf = new DesignTexture();
                 texsurf.Attach(D3DTextureType.A8R8G8B8, rendertarget.TargetTexture);
-                size = (Size)texsurf.GetSize();
+                size = texsurf.GetSize();
                 rt = new CD2DRenderTarget();
                 rtpath = new CD2DRenderTarget();
                 rtstroke = new CD2DRenderTarget();
@@ -620,7 +620,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie {
                     using (var cachestroke = new DesignTexture()) {
                         double geomscale = part.RenderScale;
                         var geometryrect = new Rect(0, 0, geomscale, geomscale);
-                        size = (Size)rendertarget.GetRenderingSize(geometryrect, matrix); //length per pix
+                        size = rendertarget.GetRenderingSize(geometryrect, matrix); //length per pix
                         int targetsize = (int)Math.Max(size.Width, size.Height);
                         //limit texture size
                         if (targetsize > _maxtexturesize) {
@@ -766,7 +766,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie {
                 long capturednormaltime = GetNormalStageTime(CurrentTime);
                 alpha = rendertarget.CreateD2DSolidBrush(new DesignColor() { Red = 1, Green = 1, Blue = 1, Alpha = 1 });
                 var alphaarea = new Rect(0, 0, 1, 1);
-                size = (Size)rendertarget.GetSize();
+                size = rendertarget.GetSize();
                 rendertarget.FlushRenderTarget();
                 cache = new DesignTexture();
                 cache.CreateTexture(D3DTextureType.A8R8G8B8, (int)size.Width, (int)size.Height);
@@ -816,7 +816,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie {
                         }
                         double geomscale = part.RenderScale;
                         var geometryrect = new Rect(0, 0, geomscale, geomscale);
-                        size = (Size)rendertarget.GetRenderingSize(geometryrect, matrix); //length per pix
+                        size = rendertarget.GetRenderingSize(geometryrect, matrix); //length per pix
                         int targetsize = (int)Math.Max(size.Width, size.Height);
                         //limit texture size
                         if (targetsize > _maxtexturesize) {
@@ -986,7 +986,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie {
                 rendertarget.FlushRenderTarget();
                 cache = new DesignTexture();
                 cache.Attach(D3DTextureType.A8R8G8B8, rendertarget.TargetTexture);
-                size = (Size)cache.GetSize();
+                size = cache.GetSize();
                 double strokewidth = 0;
                 ResourceBase tmpbrush = null;
                 var square = new CD3DSquarePoly();
@@ -1020,7 +1020,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie {
                         }
                         double geomscale = part.RenderScale;
                         var geometryrect = new Rect(0, 0, geomscale, geomscale);
-                        size = (Size)rendertarget.GetRenderingSize(geometryrect, matrix); //length per pix
+                        size = rendertarget.GetRenderingSize(geometryrect, matrix); //length per pix
                         int targetsize = (int)Math.Max(size.Width, size.Height);
                         //limit texture size
                         if (targetsize > _maxtexturesize) {

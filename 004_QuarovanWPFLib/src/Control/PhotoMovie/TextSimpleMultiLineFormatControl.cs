@@ -172,7 +172,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                         CD2DRenderTarget tempRenderTarget = new CD2DRenderTarget();
                         try
                         {
-                            Size size = (Size)(rendertarget.GetSize());
+                            Size size = rendertarget.GetSize();
                             tex.CreateTexture(D3DTextureType.Texture1G, (int)(size.Width), (int)(size.Height));
                             tempRenderTarget.CreateRenderTarget(tex);
                             tempRenderTarget.ClearScreen(new DesignColor { Red = 0, Green = 0, Blue = 0, Alpha = 0 });

@@ -410,7 +410,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
 
         public static readonly DependencyProperty BeginTimeProperty = DependencyProperty.Register(
                         "BeginTime", typeof(AnimationTimeParameter), typeof(ImageControl),
-                        new FrameworkPropertyMetadata((AnimationTimeParameter)new AnimationTimeParameter(0.0), FrameworkPropertyMetadataOptions.AffectsRender));
+                        new FrameworkPropertyMetadata(new AnimationTimeParameter(0.0), FrameworkPropertyMetadataOptions.AffectsRender));
 
         public static readonly DependencyProperty DurationProperty = DependencyProperty.Register(
                         "Duration", typeof(AnimationTimeParameter), typeof(ImageControl),
@@ -921,7 +921,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                         if (_videocache.IsCurrentTrimming())
                         {
                             rect = varef;
-                            trimarea = (Size)temptex.GetSize();
+                            trimarea = temptex.GetSize();
 
                             trimarea.Width /= rect.Width;
                             trimarea.Height /= rect.Height;
@@ -930,7 +930,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                         }
                         else
                         {
-                            rect = (Size)temptex.GetSize();
+                            rect = temptex.GetSize();
                             // Width is rebuilt from the texture height and the source aspect, so a
                             // texture with a different pixel shape still lays out at the source
                             // aspect. Example: 720x480 with a 1920x1080 source gives 853.3x480.
@@ -953,7 +953,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                             temptex = new DesignTexture();
 
                             temptex.Attach(target.StockTexture.TextureType, target.StockTexture.Texture);
-                            rect = (Size)temptex.GetSize();
+                            rect = temptex.GetSize();
                         }
                         else
                         {
@@ -1009,7 +1009,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                 // The layout box as seen on the render target, used only for its aspect. A zero
                 // rect size, e.g. a stock image name that was not found, returns before the aspect
                 // divisions below.
-                var renderpoint = (Size)rendertarget.GetRenderingSize3D(renderindex, matrix); //これはpoint
+                var renderpoint = rendertarget.GetRenderingSize3D(renderindex, matrix); //これはpoint
 
                 //画像サイズが0なら描画の必要なし
                 if (rect.Width == 0.0 || rect.Height == 0.0) return;
@@ -1320,7 +1320,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                             {
                                 hint = ParentCanvas.RenderingHint(rendertarget, rendermat2, br, _targetstockimage);
                                 if (hint != null)
-                                    sizehint = (Size)hint.GetSize();
+                                    sizehint = hint.GetSize();
                             }
 
                             if (hint != null)
@@ -1332,7 +1332,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                                     rect = sizehint;
                                 else
                                 {
-                                    rect = (Size)temptex.GetSize();
+                                    rect = temptex.GetSize();
                                     rect.Width = rect.Height*sizehint.Width/sizehint.Height;
                                 }
                             }
