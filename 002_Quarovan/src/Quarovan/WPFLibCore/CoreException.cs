@@ -45,13 +45,11 @@ namespace Quarovan.WPFLibCore
         /// </summary>
         public static unsafe void ThrowExceptionReal(CoreErrorCode code, char* append, char* targetclass, int hr, int errorid)
         {
-            string targetclass2;
             string append2 = new string(append);
-            targetclass2 = new string(targetclass);
             // The message is the enum member name, or the number as text if code has no named
             // member.
             string message = code.ToString();
-            throw new CoreException(code, hr, append2, message, targetclass2, errorid);
+            throw new CoreException(code, hr, append2, message, new string(targetclass), errorid);
         }
         /// <summary>
         /// pParam is added to the append text after a line break.
@@ -110,11 +108,9 @@ namespace Quarovan.WPFLibCore
         /// </summary>
         public static unsafe void ThrowExceptionReal(CoreErrorCode code, char* append, char* targetclass, int hr, int errorid)
         {
-            string targetclass2;
             string append2 = new string(append);
-            targetclass2 = new string(targetclass);
             string message = code.ToString();
-            throw new CoreResourceException(code, hr, append2, message, targetclass2, errorid);
+            throw new CoreResourceException(code, hr, append2, message, new string(targetclass), errorid);
         }
         public static unsafe void ThrowExceptionReal(CoreErrorCode code, char* append, char* targetclass, char* pParam, int hr, int errorid)
         {

@@ -35,8 +35,7 @@ namespace Quarovan.WPFLibCore
         [return: MarshalAs(UnmanagedType.U1)]
         public bool IsSame(FileInfo info)
         {
-            string fullpath = info._fullpath;
-            if (this._fullpath != fullpath)
+            if (this._fullpath != info._fullpath)
             {
                 return false;
             }

@@ -23,10 +23,8 @@ namespace Quarovan.WPFLibCore
         /// </summary>
         public PositionGetter()
         {
-            Point point = new Point();
-            this.pos = point;
-            point = new Point();
-            this.vect = point;
+            this.pos = new Point();
+            this.vect = new Point();
         }
         private ValueType pos;
         private ValueType vect;

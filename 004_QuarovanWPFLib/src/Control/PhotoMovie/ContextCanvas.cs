@@ -1628,12 +1628,10 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
                             oldhash[meta.HashKey] as TransitionTip;
                         if (oldtrans != null)
                         {
-                            TransitionTip objtrans =
-                                oldtrans as TransitionTip;
-                            objtrans.Target =
+                            oldtrans.Target =
                                 ChildElementHash[meta.Canvas.HashKey] as IChildControlBase;
-                            _transitionhash.Add(meta.HashKey, objtrans);
-                            stack.Add(objtrans);
+                            _transitionhash.Add(meta.HashKey, oldtrans);
+                            stack.Add(oldtrans);
                             oldhash.Remove(meta.HashKey);
                         }
                         else
