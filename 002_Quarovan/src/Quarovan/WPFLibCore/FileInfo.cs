@@ -24,7 +24,7 @@ namespace Quarovan.WPFLibCore
             this._fileindex = 0uL;
             // With no size given the size is ulong.MaxValue, so it never equals a measured size
             // and IsSame fails against any fully described file.
-            this._filesize = 18446744073709551615uL;
+            this._filesize = ulong.MaxValue;
             return;
         }
         [return: MarshalAs(UnmanagedType.U1)]
