@@ -2379,7 +2379,7 @@ namespace TiltShiftStudio.ViewModels
 
                 ExtendValue.Clear();
                 OutputFramerate = 3000;
-                OutputAudioSamples = 48000;
+                OutputAudioSamples = Quarovan.WPFLib.Audio.AudioEncodeParamPicker.Sample48K;
                 OutputAudioBitrate = 12000;
                 OutputSetting();
                 ActiveEditAnimation(false);

@@ -1287,7 +1287,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
 				"OutputAudioSamples",
 				typeof(int),
 				typeof(AudioControler),
-				new PropertyMetadata(44100));
+				new PropertyMetadata(AudioEncodeParamPicker.Sample44K));
 
 		public static readonly DependencyProperty OutputAudioBitrateProperty =
 			DependencyProperty.Register(
