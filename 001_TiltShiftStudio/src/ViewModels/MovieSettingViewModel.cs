@@ -105,7 +105,7 @@ namespace TiltShiftStudio.ViewModels
                     // down to the whole frame. For example, at 30 fps 12,345,678 is frame 37.04,
                     // which becomes 37, then 12,333,333.3, and the cast truncates that to
                     // 12,333,333. A negative value moves further below zero.
-                    long val = (long)(Math.Floor((double)value / 10000000 * SourceFramerate) / SourceFramerate * 10000000);
+                    long val = (long)(Math.Floor((double)value / TimeSpan.TicksPerSecond * SourceFramerate) / SourceFramerate * TimeSpan.TicksPerSecond);
                     _beginPosition = val;
                 }
 

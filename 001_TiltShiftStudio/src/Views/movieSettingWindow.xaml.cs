@@ -88,7 +88,7 @@ namespace TiltShiftStudio.Views
         {
             // The timeline control works in TimeSpan ticks, 10,000 per millisecond, so 1.5 s gives
             // 1,500 ms and 15,000,000 ticks.
-            MovieTimelineControl.CurrentPosition = (long)(PreviewMediaElement.Clock.CurrentTime.Value.TotalMilliseconds * 10000D);
+            MovieTimelineControl.CurrentPosition = (long)(PreviewMediaElement.Clock.CurrentTime.Value.TotalMilliseconds * TimeSpan.TicksPerMillisecond);
         }
 
         private void Clock_Completed(object sender, EventArgs e)
@@ -154,7 +154,7 @@ namespace TiltShiftStudio.Views
                     // are divided by 10,000 to get milliseconds, so 15,000,000 becomes 1,500 ms.
                     if (PreviewMediaElement.Clock.IsPaused == true)
                     {
-                        TimeSpan position = new TimeSpan(0, 0, 0, 0, (int)((double)senderControl.CurrentPosition / 10000D));
+                        TimeSpan position = new TimeSpan(0, 0, 0, 0, (int)((double)senderControl.CurrentPosition / TimeSpan.TicksPerMillisecond));
                         PreviewMediaElement.Clock.Controller.Seek(position, System.Windows.Media.Animation.TimeSeekOrigin.BeginTime);
                     }
                     else
@@ -287,7 +287,7 @@ namespace TiltShiftStudio.Views
                 MediaButton.IsChecked = false;
                 // Range positions are ticks, but the seek is in whole milliseconds, so any
                 // sub-millisecond part is dropped.
-                TimeSpan position = new TimeSpan(0, 0, 0, 0, (int)((double)MovieTimelineControl.RangeBeginPosition / 10000D));
+                TimeSpan position = new TimeSpan(0, 0, 0, 0, (int)((double)MovieTimelineControl.RangeBeginPosition / TimeSpan.TicksPerMillisecond));
                 PreviewMediaElement.Clock.Controller.Seek(position, System.Windows.Media.Animation.TimeSeekOrigin.BeginTime);
 
             }
@@ -299,7 +299,7 @@ namespace TiltShiftStudio.Views
             {
                 PreviewMediaElement.Clock.Controller.Pause();
                 MediaButton.IsChecked = false;
-                TimeSpan position = new TimeSpan(0, 0, 0, 0, (int)((double)MovieTimelineControl.RangeEndPosition / 10000D));
+                TimeSpan position = new TimeSpan(0, 0, 0, 0, (int)((double)MovieTimelineControl.RangeEndPosition / TimeSpan.TicksPerMillisecond));
                 PreviewMediaElement.Clock.Controller.Seek(position, System.Windows.Media.Animation.TimeSeekOrigin.BeginTime);
                 
             }

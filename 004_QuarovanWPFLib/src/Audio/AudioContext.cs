@@ -21,7 +21,7 @@ namespace Quarovan.WPFLib.Audio
         /// <summary>
         /// 音量をキャッシュする間隔(100ミリ秒)
         /// </summary>
-        private const long CacheStep = 100 * 10000;
+        private const long CacheStep = 100 * TimeSpan.TicksPerMillisecond;
         /// <summary>
         /// 音声スレッドはDependencyObjectを読めないので、音量はここに写してから使う
         /// </summary>

@@ -155,7 +155,7 @@ namespace Quarovan.WPFLib.Control
         {
             long end = GetEndTime(span);
             // 1ミリ秒(10000)ごとに乱数を変える
-            Random random = new Random((int)(Math.Min(time, end) / 10000));
+            Random random = new Random((int)(Math.Min(time, end) / TimeSpan.TicksPerMillisecond));
             return Lerp(From, To, random.NextDouble());
         }
     }

@@ -294,7 +294,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
 		/// <summary>
 		/// In DateTime ticks, 10,000,000 is one second.
 		/// </summary>
-		public long UITriggerBindingGap{get{return 10000000;}}
+		public long UITriggerBindingGap{get{return TimeSpan.TicksPerSecond;}}
 	
 		public long Duration
 		{
@@ -477,7 +477,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
 		            // rate 15, TriggerTime 0 gives 15,000,000/10,000,000 = 1, so 10,000,000/15 =
 		            // 666,666. Then 666,666*15 + 15,000,000 = 24,999,990 gives slot 2, which is
 		            // 1,333,333.
-		            triggertime = (updatetime * FramePriorityRate + (1500 * 10000)) / 10000000 * 10000000 / FramePriorityRate;
+		            triggertime = (updatetime * FramePriorityRate + (1500 * 10000)) / TimeSpan.TicksPerSecond * TimeSpan.TicksPerSecond / FramePriorityRate;
 		            if (_contextcanvas != null)
 		            {
 		                if (!_contextcanvas.StandByNextFrame(triggertime))
@@ -545,13 +545,13 @@ namespace Quarovan.WPFLib.Control.PhotoMovie
 		                // Floors the clock time to the PreviewRate grid so that published times
 		                // fall on preview slots. With rate 30, 5,200,000 gives
 		                // 156,000,000/10,000,000 = 15, which becomes 5,000,000.
-		                TriggerTime = triggertime * PreviewRate / 10000000 * 10000000/PreviewRate;
+		                TriggerTime = triggertime * PreviewRate / TimeSpan.TicksPerSecond * TimeSpan.TicksPerSecond/PreviewRate;
 		            }
 		        }
 		        // Rounds up to the next preview slot. TriggerTime is republished only once the
 		        // clock passes that slot, so binding updates stay near PreviewRate per second.
 		        // With rate 30, 5,200,000 gives 16, which becomes 5,333,333.
-		        _nextburstposition = (triggertime * PreviewRate + (10000000 - 1)) / 10000000 * 10000000 / PreviewRate;
+		        _nextburstposition = (triggertime * PreviewRate + (TimeSpan.TicksPerSecond - 1)) / TimeSpan.TicksPerSecond * TimeSpan.TicksPerSecond / PreviewRate;
 		    }
 		}
 		#endregion

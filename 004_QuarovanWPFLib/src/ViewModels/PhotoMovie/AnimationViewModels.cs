@@ -429,7 +429,7 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
                 object current = ret.Data[i];
                 // Computed from the sample index, not accumulated, so rounding errors do not add
                 // up across many frames.
-                long curtime = (long)(((double)i / ret.FrameRate) * (double)10000000) + ret.BeginTime;
+                long curtime = (long)(((double)i / ret.FrameRate) * TimeSpan.TicksPerSecond) + ret.BeginTime;
 
 
                 begintime = new AnimationTimeParameter(dur);
