@@ -93,7 +93,8 @@ namespace TiltShiftStudio.Behaviors
 			InteractionRequestedEventArgs args = parameter as InteractionRequestedEventArgs;
 			Confirmation confirmation = args.Context as Confirmation;
 			// Confirmed is only ever set to true, in the Closed handler; on cancel it keeps
-			// whatever value it had.
+			// whatever value it had. The dialog does not wait for the answer, so Callback runs
+			// from Closed.
 			RadWindow.Confirm(new DialogParameters
 			{
 				Owner = AssociatedObject as MainView,
@@ -106,9 +107,9 @@ namespace TiltShiftStudio.Behaviors
 					{
 						confirmation.Confirmed = true;
 					}
+					args.Callback();
 				}
 			});
-			args.Callback();
 		}
 	}
 
