@@ -32,6 +32,7 @@ namespace Tests
             Assert.Equal("1099511627776", RoundTrip(new LongConverter(), "1099511627776"));
             Assert.Equal(0, In(new IntConverter(), null));
             Assert.Throws<FormatException>(() => In(new IntConverter(), "1.5"));
+            Assert.Equal("a\nb", RoundTrip(new StringCollectionConverter(), "a\nb"));
 
             // A decimal-comma current culture must not leak into the stored text.
             var saved = Thread.CurrentThread.CurrentCulture;
@@ -42,6 +43,8 @@ namespace Tests
                 var text = (string)arr.ConvertBack(new[] { 1.5, 2.0 }, typeof(string), null, CultureInfo.InvariantCulture);
                 Assert.Equal("1.5,2", text);
                 Assert.Equal(new[] { 1.5, 2.0 }, (double[])arr.Convert(text, typeof(object), null, CultureInfo.InvariantCulture));
+                var edge = new ValueEdgeParamater() { Value = 0.5, Edge = EdgeParam.Left };
+                Assert.Equal("0.5,Left", new ValueEdgeConverter().ConvertBack(edge, typeof(string), null, CultureInfo.InvariantCulture));
             }
             finally
             {

@@ -372,12 +372,13 @@ namespace Quarovan.WPFLib.Common
             }
 
             string result = string.Empty;
-            // Every item, the last included, is followed by "\n", so ["a","b"] becomes "a\nb\n".
+            // Every item is followed by "\n" and the last "\n" is cut off, so ["a","b"] becomes
+            // "a\nb", which Convert splits back into the same two items.
             foreach (string s in collection)
             {
                 result += s + "\n";
             }
-            return result;
+            return result.Substring(0, result.Length - 1);
         }
 
         /// <summary>
@@ -561,8 +562,8 @@ namespace Quarovan.WPFLib.Common
             }
 
             // The stored form is "Value,Edge", for example "0.5,Left". The number is formatted
-            // with the current culture.
-            return string.Format("{0},{1}", param.Value, param.Edge);
+            // with the given culture, as Convert parses it.
+            return string.Format(culture, "{0},{1}", param.Value, param.Edge);
         }
 
         /// <summary>
