@@ -96,7 +96,7 @@ namespace Quarovan.WPFLib.Effect
 
         /// <summary>
         /// Sharpens in two steps: pass 0 renders into an intermediate texture, then pass 3 combines
-        /// it with g_srctexture into the destination.
+        /// it with the source, bound as g_basetexture, into the destination.
         /// </summary>
         protected override DesignTexture Render(DesignTexture src, DesignTexture dest, Rect rcSrc, CD3DSquarePoly poly, Size szInter,bool cansrcdispose,Size szDest)
         {
@@ -165,10 +165,6 @@ namespace Quarovan.WPFLib.Effect
                                     Size size2 = tex2.GetSize();
                                     //縮小
                                     erps.RenderReduce(src, tex2, poly2,false);
-                                    // The source is released right after the reduce, when the
-                                    // caller allows it. It must not be sampled after this point.
-                                    if(cansrcdispose)
-                                        src.Release();
                                     //Gauusian用にセットアップしなおし
                                     SrcTexture.Set(tex2);
                                     _res_x.Set(1.0 / size2.Width);
@@ -194,6 +190,10 @@ namespace Quarovan.WPFLib.Effect
                                 // destination size.
                                 ret_dest = this.CreateDestTexture(dest, szDest);
                                 CD3D10Wrapper.DoHLSLRender(this.Technique, 3, ret_dest,rcSrc, poly, RenderAlpha);
+                                // Pass 3 still samples the source as g_basetexture, so it is
+                                // released only now, when the caller allows it.
+                                if(cansrcdispose)
+                                    src.Release();
 
                                 DesignTexture ret = ret_dest;
                                 // Ownership is handed to the caller, so the outer finally leaves
