@@ -106,5 +106,19 @@ namespace Tests
             Assert.Null(animation.EasingFunction);
             Assert.Null(Output(animation).SelectSingleNode("EasingFunction"));
         }
+
+        [Fact]
+        public void HandlerDurationFollowsTheLatestSceneEnd()
+        {
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, "<ContextHandler><SceneElements><Scene Duration='00:00:05'/></SceneElements></ContextHandler>");
+            var handler = new ContextHandlerViewModel();
+            handler.AttachFile(path);
+            File.Delete(path);
+            Assert.Equal(50000000L, handler.Duration);
+            var scene = Assert.IsType<SceneViewModel>(handler.ChildElementItems.Single());
+            scene.Duration = 30000000L;
+            Assert.Equal(30000000L, handler.Duration);
+        }
     }
 }

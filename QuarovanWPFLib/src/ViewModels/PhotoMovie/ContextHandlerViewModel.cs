@@ -474,9 +474,8 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
                 }
             }
 
-            // Only a Duration of zero or less is replaced. Once it is positive, it is kept through
-            // later calls.
-            if (this.Duration <= 0)
+            // Duration follows the latest scene end on every call.
+            if (this.Duration != prevTime)
             {
                 this.Duration = prevTime;
             }
