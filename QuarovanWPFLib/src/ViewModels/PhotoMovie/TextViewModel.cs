@@ -382,8 +382,8 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
         }
 
         /// <summary>
-        /// The setter writes the model's PathBrush from _pathbrush, not _outerpathbrush, so it
-        /// affects the same model slot as PathBrush.
+        /// The model has no slot of its own for the outer brush, so the setter writes the model's
+        /// PathBrush, the same slot as PathBrush.
         /// </summary>
         public IBasicViewModel OuterPathBrush
         {
@@ -394,7 +394,7 @@ namespace Quarovan.WPFLib.ViewModels.PhotoMovie
 
                 if (_outerpathbrush != null)
                 {
-                    _textelement.PathBrush = _pathbrush.AttachedModel as IBasicModelElement;
+                    _textelement.PathBrush = _outerpathbrush.AttachedModel as IBasicModelElement;
                 }
                 else
                 {
