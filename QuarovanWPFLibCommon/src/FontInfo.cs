@@ -140,9 +140,9 @@ namespace Quarovan.WPFLib.Common
         {
             get 
             {
-                // Never below 1.0, so callers can divide by it; e.g. Height 1.2 with bearings 0.15
-                // and 0.1 gives 0.95.
-                return Math.Max(1.0, Height - (TopBearing + BottomBearing));
+                // The inked height, never above 1.0; e.g. Height 1.2 with bearings 0.15 and 0.1
+                // gives 0.95.
+                return Math.Min(1.0, Height - (TopBearing + BottomBearing));
             }
         }
         #endregion
