@@ -461,7 +461,7 @@ namespace Quarovan.WPFLib.Control.PhotoMovie {
                 RenderArea.X = part.OffsetX;
                 RenderArea.Y = part.OffsetY;
                 RenderArea.Width = part.DefaultWordBearing;
-                RenderArea.Height = part.WordWidth;
+                RenderArea.Height = part.WordHeight;
             }
         }
 
